@@ -115,9 +115,9 @@ namespace Pinball
                     body.PhysicsBody.ApplyLinearImpulse(dirVector * bump, body.PhysicsBody.Position);
                 }
 
-                // Rumble only in single player, and only when the kicked ragdoll is the local
+                // Rumble only when the kicked ragdoll is the local
                 // player's.
-                if (PinballGame.Instance.GameType == EGameType.Singleplayer && collisionBody == PinballGame.Instance.Player.Body)
+                if (collisionBody == PinballGame.Instance.Player.Body)
                 {
                     PinballGame.Instance.Player.GamePadManager.ForceFeedback.AddVibration(0.25f, 0.25f, 150);
                 }

@@ -14,7 +14,7 @@ namespace Pinball
 
     public enum EGameState
     {
-        InLoading,
+        Loading,
         InTitleScreen,
         Attract,
         InGame,

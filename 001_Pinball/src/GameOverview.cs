@@ -153,9 +153,9 @@ namespace Pinball
 
         public void SetGameType(EGameType gameType)
         {
-            // Trial allows only RegularPinball, and sock-puppet mode allows only
+            // Trial allows only AvatarClassic, and sock-puppet mode allows only
             // SockPuppetPinball. Any other type shows the disabled notice in place of the menu.
-            if ((PinballGame.IsTrialMode && gameType != EGameType.RegularPinball) ||
+            if ((PinballGame.IsTrialMode && gameType != EGameType.AvatarClassic) ||
                 (PinballGame.SockPuppetMode && gameType != EGameType.SockPuppetPinball))
             {
                 menu.Visible = false;

@@ -18,7 +18,6 @@ namespace Pinball
     using Guide = Microsoft.Xna.Framework.GamerServices.Guide;
     using MathHelper = Microsoft.Xna.Framework.MathHelper;
     using PlayerIndex = Microsoft.Xna.Framework.PlayerIndex;
-    using GamerPrivilege = Microsoft.Xna.Framework.GamerServices.GamerPrivilege;
     using System;
     using System.Collections.Generic;
 
@@ -379,7 +378,7 @@ namespace Pinball
                 camera.CameraFocus = Vector3.Transform(camera.CameraFocus, Scenery.WorldTranform);
             }
 
-            Vector3 lightDirection = Util.GetAngleUnitVector(MathHelper.ToRadians(-PinballGame.TableXRotation));
+            var lightDirection = Util.GetAngleUnitVector(MathHelper.ToRadians(-PinballGame.TableXRotation));
 
             // The up vector is world +Z tilted by the same table X rotation, so the picture stays
             // level with the tilted table.

@@ -30,6 +30,12 @@ namespace Pinball
 
         public static readonly bool CoverArtMode = false;
         public static readonly bool SockPuppetMode = false;
+        public static readonly bool UseBodyMode = true;
+
+        public static TimeSpan ElapsedTime
+        {
+            get { return Instance.CurrentGameTime.TotalGameTime; }
+        }
 
         public static readonly float TableXRotation = 25;
         public static readonly float GroundOffset = -20;
@@ -2404,7 +2410,7 @@ namespace Pinball
             water.RenderObjects = DrawScenery;
             water.UnderwaterRenderObjects = DrawUnderwaterScenery;
             water.Update(CurrentGameTime);
-            water.UpdateWaterMaps(CurrentGameTime);
+            water.UpdateWaterMaps(CurrentGameTime, false);
             
             Engine.GraphicsDevice.Clear(Color.CornflowerBlue);
             water.Draw(CurrentGameTime);

@@ -644,6 +644,14 @@ namespace Pinball
             avatar.Draw(ref viewMatrix, ref projectionMatrix, ref avatarRenderer, boneTransformations, expression);
         }
 
+        /// <summary>
+        /// Used while paused; the avatar is drawn whole, hair and equipment included.
+        /// </summary>
+        public void DrawHairAndEquipment(ref Matrix viewMatrix, ref Matrix projectionMatrix)
+        {
+            DrawAvatar(ref viewMatrix, ref projectionMatrix);
+        }
+
         //--------------------------------------------
         // Private methods
         //--------------------------------------------

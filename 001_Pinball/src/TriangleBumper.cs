@@ -262,7 +262,7 @@ namespace Pinball
                     body.PhysicsBody.ApplyLinearImpulse(bumpDirection * bump, body.PhysicsBody.GetWorldCenter());
                 }
 
-                if (PinballGame.Instance.GameType == EGameType.Singleplayer && collisionBody == PinballGame.Instance.Player.Body)
+                if (collisionBody == PinballGame.Instance.Player.Body)
                 {
                     PinballGame.Instance.Player.GamePadManager.ForceFeedback.AddVibration(0.25f, 0.25f, 150);
                 }

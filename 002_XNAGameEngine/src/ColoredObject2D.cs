@@ -7,7 +7,6 @@ namespace XNAGameEngine
     using Microsoft.Xna.Framework.Input;
     using Microsoft.Xna.Framework.Net;
     using Microsoft.Xna.Framework.Storage;
-    using OBRONO.XNAGameEngine;
 
     /// <summary>
     /// Placement data that also carries a tint, white by default.

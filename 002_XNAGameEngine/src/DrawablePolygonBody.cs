@@ -8,7 +8,6 @@ namespace XNAGameEngine
     using Microsoft.Xna.Framework.Input;
     using Microsoft.Xna.Framework.Net;
     using Microsoft.Xna.Framework.Storage;
-    using OBRONO.XNAGameEngine;
 
     /// <summary>
     /// Physics body that also owns the drawables shown for it in a scene and can be pooled.

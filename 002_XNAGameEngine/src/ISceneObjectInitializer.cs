@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using System.Linq;
-using XmlDatabases;
+using XmlDB;
 
 namespace XNAGameEngine
 {

@@ -8,7 +8,6 @@ namespace XNAGameEngine
     using Microsoft.Xna.Framework.Input;
     using Microsoft.Xna.Framework.Net;
     using Microsoft.Xna.Framework.Storage;
-    using OBRONO.XNAGameEngine;
     using XmlDB;
 
     /// <summary>

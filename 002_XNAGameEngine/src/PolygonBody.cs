@@ -9,7 +9,6 @@ namespace XNAGameEngine
     using Microsoft.Xna.Framework.Input;
     using Microsoft.Xna.Framework.Net;
     using Microsoft.Xna.Framework.Storage;
-    using OBRONO.XNAGameEngine;
     using XmlDB;
     using Box2D.XNA;
 using System.Runtime.CompilerServices;

@@ -348,7 +348,7 @@ namespace XNAGameEngine
     /// <summary>
     /// A textured polygon.
     /// </summary>
-    public class TexturedPolygon : PolygonMesh, IDrawableObject, IPoolableObject, IInitializableFrom<ObjectPosition2D>
+    public class TexturedPolygon : PolygonMesh, IDrawableObject, IPoolableObject, IInitializableFrom<ObjectPosition2D>, ISceneObject
     {
         protected bool isActive;
         protected I2DPositionable positionSource;
@@ -362,7 +362,7 @@ namespace XNAGameEngine
         {
         }
 
-        public TexturedPolygon(Vector2[] vertices, float height, Color color, string textureName, float textureScaleFactor)
+        public TexturedPolygon(Vector2[] vertices, float height, Color color, string textureName = null, float textureScaleFactor = 1f)
             : this(vertices, height, color, textureName, textureScaleFactor, null)
         {
         }

@@ -10,7 +10,6 @@ namespace XNAGameEngine
     using Microsoft.Xna.Framework.Input;
     using Microsoft.Xna.Framework.Net;
     using Microsoft.Xna.Framework.Storage;
-    using OBRONO.XNAGameEngine;
 
     /// <summary>
     /// Holds a BasicEffect and vertex declaration and draws its drawing styles in depth order.

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using XNAGameEngine.Structures.Triangles;
 
 namespace XNAGameEngine
 {

@@ -5,20 +5,22 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Color=Microsoft.Xna.Framework.Graphics.Color;
-using GameEngine;
+using static XNAGameEngine.GameEngine;
 
 namespace XNAGameEngine
 {
     /// <summary>
     /// Various utility methods. This class mostly contains generic functions for working with vertices.
     /// </summary>
-    public class Util
+    public static class Util
     {
         /// <summary>
         /// Used by the overloads that take no tolerance; in world units, widening the bounds test
         /// on every side by 0.1.
         /// </summary>
         private static float defaultTolerance = 0.1f;
+
+        public const float TWOPI = MathHelper.TwoPi;
 
         public static string Capitalize(string str)
         {
@@ -727,7 +729,7 @@ namespace XNAGameEngine
             return value + value * percentDev;
         }
 
-        public static Color GetScaledColor(Color color, float scaleFactor)
+        public static Color GetScaledColor(this Color color, float scaleFactor)
         {
             return new Color(
                 ScaleColorComponent(color.R, scaleFactor),

@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using GameEngine;
+using static XNAGameEngine.GameEngine;
 #endregion
 
 namespace XNAGameEngine

@@ -4,7 +4,7 @@ using System.Reflection;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
-using System.Kris.Data.Xml;
+using XmlDB;
 
 namespace XmlDB
 {

@@ -1,6 +1,6 @@
 using System.IO;
 using System.Xml.Serialization;
-using System.Kris.Data.Xml;
+using XmlDB;
 
 namespace XmlDB
 {

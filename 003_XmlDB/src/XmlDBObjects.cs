@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using System.Kris.Data.Xml;
+using XmlDB;
 
 namespace XmlDB
 {

@@ -1,0 +1,100 @@
+// Stand-in for XNA Framework 3.1: the sprite batch (plain; sprites are not drawn). DrawString hands
+// its text to the text screen, which is what the user sees.
+using System;
+using System.Text;
+
+namespace Microsoft.Xna.Framework.Graphics
+{
+	public class SpriteBatch : GraphicsResource
+	{
+		public SpriteBatch(GraphicsDevice graphicsDevice)
+		{
+			GraphicsDevice = graphicsDevice;
+		}
+
+		public void Begin()
+		{
+		}
+
+		public void Begin(SpriteBlendMode blendMode)
+		{
+		}
+
+		public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode)
+		{
+		}
+
+		public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode, Matrix transformMatrix)
+		{
+		}
+
+		public void End()
+		{
+		}
+
+		public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color)
+		{
+		}
+
+		public void Draw(Texture2D texture, Vector2 position, Color color)
+		{
+		}
+
+		public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color)
+		{
+		}
+
+		public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color)
+		{
+		}
+
+		public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, SpriteEffects effects, float layerDepth)
+		{
+		}
+
+		public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
+		{
+		}
+
+		public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
+		{
+		}
+
+		public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
+		{
+			Show(text);
+		}
+
+		public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
+		{
+			Show(text);
+		}
+
+		public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
+		{
+			Show(text);
+		}
+
+		public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color)
+		{
+			Show(text == null ? null : text.ToString());
+		}
+
+		public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
+		{
+			Show(text == null ? null : text.ToString());
+		}
+
+		public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
+		{
+			Show(text == null ? null : text.ToString());
+		}
+
+		// Text goes to the screen-as-text; a null text is skipped.
+		private static void Show(string text)
+		{
+			if (text != null)
+				TextScreen.Add(text);
+		}
+	}
+}

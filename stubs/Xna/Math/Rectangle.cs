@@ -1,0 +1,70 @@
+// Stand-in for XNA Framework 3.1: Rectangle (integer rectangle, written from the game's calls).
+using System;
+using System.Globalization;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Xna.Framework
+{
+	[Serializable]
+	[StructLayout(LayoutKind.Sequential)]
+	public struct Rectangle : IEquatable<Rectangle>
+	{
+		public int X;
+		public int Y;
+		public int Width;
+		public int Height;
+
+		private static readonly Rectangle empty = new Rectangle(0, 0, 0, 0);
+
+		public static Rectangle Empty { get { return empty; } }
+
+		public Rectangle(int x, int y, int width, int height)
+		{
+			X = x;
+			Y = y;
+			Width = width;
+			Height = height;
+		}
+
+		public int Left { get { return X; } }
+		public int Right { get { return X + Width; } }
+		public int Top { get { return Y; } }
+		public int Bottom { get { return Y + Height; } }
+
+		public bool Contains(int x, int y)
+		{
+			return x >= X && x < X + Width && y >= Y && y < Y + Height;
+		}
+
+		public static bool operator ==(Rectangle a, Rectangle b)
+		{
+			return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height;
+		}
+
+		public static bool operator !=(Rectangle a, Rectangle b)
+		{
+			return !(a == b);
+		}
+
+		public bool Equals(Rectangle other)
+		{
+			return this == other;
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is Rectangle && this == (Rectangle)obj;
+		}
+
+		public override int GetHashCode()
+		{
+			return X ^ (Y * 397) ^ (Width * 7919) ^ (Height * 104729);
+		}
+
+		public override string ToString()
+		{
+			CultureInfo c = CultureInfo.CurrentCulture;
+			return "{X:" + X.ToString(c) + " Y:" + Y.ToString(c) + " Width:" + Width.ToString(c) + " Height:" + Height.ToString(c) + "}";
+		}
+	}
+}
