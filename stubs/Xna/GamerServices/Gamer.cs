@@ -106,10 +106,4 @@ namespace Microsoft.Xna.Framework.GamerServices
 			get { return false; }
 		}
 	}
-
-	// Not an XNA 3.1 type: the game names it in an unused using-alias, so it has to exist.
-	public enum GamerPrivilege
-	{
-		None = 0,
-	}
 }
