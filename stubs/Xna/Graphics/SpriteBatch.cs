@@ -62,38 +62,39 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
 		{
-			Show(text);
+			Show(text, color);
 		}
 
 		public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
 		{
-			Show(text);
+			Show(text, color);
 		}
 
 		public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
 		{
-			Show(text);
+			Show(text, color);
 		}
 
 		public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color)
 		{
-			Show(text == null ? null : text.ToString());
+			Show(text == null ? null : text.ToString(), color);
 		}
 
 		public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
 		{
-			Show(text == null ? null : text.ToString());
+			Show(text == null ? null : text.ToString(), color);
 		}
 
 		public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
 		{
-			Show(text == null ? null : text.ToString());
+			Show(text == null ? null : text.ToString(), color);
 		}
 
-		// Text goes to the screen-as-text; a null text is skipped.
-		private static void Show(string text)
+		// Text goes to the screen-as-text; a null text, or one drawn fully transparent (faded out), is
+		// skipped, since nobody would see it.
+		private static void Show(string text, Color color)
 		{
-			if (text != null)
+			if (text != null && color.A != 0)
 				TextScreen.Add(text);
 		}
 	}
