@@ -13,7 +13,8 @@ using static XNAGameEngine.GameEngine;
 namespace XNAGameEngine
 {
     /// <summary>
-    /// Caches one texture per gamepad button, filled once by LoadContent.
+    /// Caches one texture per gamepad button, filled by LoadContent; a second game in the same
+    /// process runs LoadContent again and refills it.
     /// </summary>
     public static class ControllerButtonImages
     {
@@ -25,7 +26,7 @@ namespace XNAGameEngine
         public static void LoadContent()
         {
             foreach (Buttons button in GamePadManager.AllButtons)
-                buttonImages.Add(button, Engine.LoadTexture("Button_"+button.ToString()));
+                buttonImages[button] = Engine.LoadTexture("Button_"+button.ToString());
         }
         #endregion
 
