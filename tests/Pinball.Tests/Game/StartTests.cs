@@ -14,7 +14,8 @@ namespace Pinball.Tests
 			try
 			{
 				Assert.Equal(EGameState.InTitleScreen, game.GameState);
-				Assert.Contains("Press Start", TextScreenLines());
+				// "Press Start" fades in after the title appears.
+				GameHarness.Until(game, () => TextScreenLines().Contains("Press Start"), 300);
 
 				GameScene scene = IDLookup<GameScene>.Lookup["Scene"];
 				Assert.NotEmpty(scene.GetObjectCollection("Walls").ObjectCollection.GetObjectList());
