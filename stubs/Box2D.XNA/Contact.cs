@@ -25,7 +25,6 @@ namespace Box2D.XNA
 	/// </summary>
 	public struct Manifold
 	{
-		public int pointCount;
 	}
 
 	/// <summary>

@@ -44,16 +44,6 @@ namespace Microsoft.Xna.Framework.Audio
 
 		public bool IsDisposed { get; private set; }
 
-		public bool IsPrepared
-		{
-			get { return true; }
-		}
-
-		public bool IsInUse
-		{
-			get { return false; }
-		}
-
 		public void Dispose()
 		{
 			IsDisposed = true;
@@ -70,11 +60,6 @@ namespace Microsoft.Xna.Framework.Audio
 		}
 
 		public bool IsDisposed { get; private set; }
-
-		public bool IsInUse
-		{
-			get { return false; }
-		}
 
 		public Cue GetCue(string name)
 		{

@@ -7,7 +7,6 @@ namespace Microsoft.Xna.Framework.Audio
 	public enum AudioStopOptions
 	{
 		AsAuthored = 0,
-		Immediate = 1,
 	}
 
 	// A sound category; SetVolume is accepted.
@@ -20,24 +19,7 @@ namespace Microsoft.Xna.Framework.Audio
 			this.name = name;
 		}
 
-		public string Name
-		{
-			get { return name; }
-		}
-
 		public void SetVolume(float volume)
-		{
-		}
-
-		public void Pause()
-		{
-		}
-
-		public void Resume()
-		{
-		}
-
-		public void Stop(AudioStopOptions options)
 		{
 		}
 
@@ -60,16 +42,6 @@ namespace Microsoft.Xna.Framework.Audio
 		{
 			return name;
 		}
-
-		public static bool operator ==(AudioCategory value1, AudioCategory value2)
-		{
-			return value1.Equals(value2);
-		}
-
-		public static bool operator !=(AudioCategory value1, AudioCategory value2)
-		{
-			return !value1.Equals(value2);
-		}
 	}
 
 	// Where a 3-D sound comes from.
@@ -88,8 +60,6 @@ namespace Microsoft.Xna.Framework.Audio
 
 		public Vector3 Up { get; set; }
 
-		public Vector3 Velocity { get; set; }
-
 		public float DopplerScale { get; set; }
 	}
 
@@ -107,7 +77,5 @@ namespace Microsoft.Xna.Framework.Audio
 		public Vector3 Forward { get; set; }
 
 		public Vector3 Up { get; set; }
-
-		public Vector3 Velocity { get; set; }
 	}
 }

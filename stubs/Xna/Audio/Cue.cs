@@ -22,41 +22,6 @@ namespace Microsoft.Xna.Framework.Audio
 
 		public string Name { get; private set; }
 
-		public bool IsPrepared
-		{
-			get { return state == CueState.Prepared; }
-		}
-
-		public bool IsPreparing
-		{
-			get { return false; }
-		}
-
-		public bool IsPlaying
-		{
-			get { return state == CueState.Playing || state == CueState.Paused; }
-		}
-
-		public bool IsPaused
-		{
-			get { return state == CueState.Paused; }
-		}
-
-		public bool IsStopping
-		{
-			get { return false; }
-		}
-
-		public bool IsStopped
-		{
-			get { return state == CueState.Stopped; }
-		}
-
-		public bool IsCreated
-		{
-			get { return true; }
-		}
-
 		public bool IsDisposed { get; private set; }
 
 		// Silent: the cue plays until it is stopped.

@@ -29,10 +29,5 @@ namespace Microsoft.Xna.Framework.GamerServices
 		{
 			get { return height; }
 		}
-
-		public bool IsValid
-		{
-			get { return true; }
-		}
 	}
 }

@@ -4,15 +4,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 {
 	public enum AvatarAnimationPreset
 	{
-		Stand0 = 0,
-		Stand1,
-		Stand2,
-		Stand3,
-		Stand4,
-		Stand5,
-		Stand6,
-		Stand7,
-		Clap,
+		Clap = 8,
 		Wave,
 		Celebrate,
 		// Not in XNA 3.1; the game names it (Boat.cs).

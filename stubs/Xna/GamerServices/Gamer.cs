@@ -66,32 +66,10 @@ namespace Microsoft.Xna.Framework.GamerServices
 
 	public class SignedInEventArgs : EventArgs
 	{
-		private readonly SignedInGamer gamer;
-
-		public SignedInEventArgs(SignedInGamer gamer)
-		{
-			this.gamer = gamer;
-		}
-
-		public SignedInGamer Gamer
-		{
-			get { return gamer; }
-		}
 	}
 
 	public class SignedOutEventArgs : EventArgs
 	{
-		private readonly SignedInGamer gamer;
-
-		public SignedOutEventArgs(SignedInGamer gamer)
-		{
-			this.gamer = gamer;
-		}
-
-		public SignedInGamer Gamer
-		{
-			get { return gamer; }
-		}
 	}
 
 	// What a gamer may do (no gamer exists, so nothing reads these in practice).

@@ -6,16 +6,5 @@ namespace Microsoft.Xna.Framework.GamerServices
 {
 	public class GuideAlreadyVisibleException : Exception
 	{
-		public GuideAlreadyVisibleException()
-		{
-		}
-
-		public GuideAlreadyVisibleException(string message) : base(message)
-		{
-		}
-
-		public GuideAlreadyVisibleException(string message, Exception innerException) : base(message, innerException)
-		{
-		}
 	}
 }

@@ -59,8 +59,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		public Vector3 SpecularColor { get; set; }
 
-		public Vector3 EmissiveColor { get; set; }
-
 		public float SpecularPower { get; set; }
 
 		public float Alpha { get; set; }
@@ -78,15 +76,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		public BasicDirectionalLight DirectionalLight2
 		{
 			get { return light2; }
-		}
-
-		// Turns the three lights on (no colours are computed here).
-		public void EnableDefaultLighting()
-		{
-			LightingEnabled = true;
-			light0.Enabled = true;
-			light1.Enabled = true;
-			light2.Enabled = true;
 		}
 	}
 }

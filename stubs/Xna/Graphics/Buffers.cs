@@ -59,17 +59,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		{
 		}
 
-		public DynamicVertexBuffer(GraphicsDevice graphicsDevice, Type vertexType, int elementCount, BufferUsage usage)
-			: base(graphicsDevice, vertexType, elementCount, usage)
-		{
-		}
-
-		// Never lost here.
-		public bool IsContentLost
-		{
-			get { return false; }
-		}
-
 		public void SetData<T>(T[] data, int startIndex, int elementCount, SetDataOptions options) where T : struct
 		{
 			if (data == null)

@@ -34,8 +34,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		public bool IsDisposed { get; private set; }
 
-		public string Name { get; set; }
-
 		public void Dispose()
 		{
 			IsDisposed = true;

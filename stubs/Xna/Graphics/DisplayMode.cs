@@ -24,11 +24,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		public int RefreshRate { get; private set; }
 
-		public float AspectRatio
-		{
-			get { return Height == 0 ? 0f : (float)Width / Height; }
-		}
-
 		public override string ToString()
 		{
 			return "{Width:" + Width + " Height:" + Height + " Format:" + Format + " RefreshRate:" + RefreshRate + "}";
@@ -94,16 +89,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		public DisplayModeCollection SupportedDisplayModes
 		{
 			get { return supportedDisplayModes; }
-		}
-
-		public string Description
-		{
-			get { return "XNA 3.1 stand-in adapter (no drawing)"; }
-		}
-
-		public bool IsDefaultAdapter
-		{
-			get { return this == DefaultAdapter; }
 		}
 
 		public bool CheckDeviceMultiSampleType(DeviceType deviceType, SurfaceFormat surfaceFormat, bool isFullScreen, MultiSampleType sampleType, out int qualityLevels)

@@ -8,10 +8,6 @@ namespace Microsoft.Xna.Framework.Graphics
 	// Pool of shared effect parameters (only passed as null by the game).
 	public sealed class EffectPool : IDisposable
 	{
-		public EffectPool()
-		{
-		}
-
 		public void Dispose()
 		{
 		}

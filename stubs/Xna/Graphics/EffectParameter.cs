@@ -30,11 +30,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		// Last value passed to SetValue.
 		internal object Value { get; private set; }
 
-		public void SetValue(bool value)
-		{
-			Value = value;
-		}
-
 		public void SetValue(int value)
 		{
 			Value = value;
@@ -51,11 +46,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		}
 
 		public void SetValue(Matrix value)
-		{
-			Value = value;
-		}
-
-		public void SetValue(Matrix[] value)
 		{
 			Value = value;
 		}
@@ -80,17 +70,7 @@ namespace Microsoft.Xna.Framework.Graphics
 			Value = value;
 		}
 
-		public void SetValue(Vector3[] value)
-		{
-			Value = value;
-		}
-
 		public void SetValue(Vector4 value)
-		{
-			Value = value;
-		}
-
-		public void SetValue(Vector4[] value)
 		{
 			Value = value;
 		}
@@ -109,11 +89,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		public int Count
 		{
 			get { return list.Count; }
-		}
-
-		public EffectParameter this[int index]
-		{
-			get { return list[index]; }
 		}
 
 		public EffectParameter this[string name]

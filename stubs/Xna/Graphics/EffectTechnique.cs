@@ -44,17 +44,6 @@ namespace Microsoft.Xna.Framework.Graphics
 			get { return passes[index]; }
 		}
 
-		public EffectPass this[string name]
-		{
-			get
-			{
-				foreach (EffectPass pass in passes)
-					if (pass.Name == name)
-						return pass;
-				return passes[0];
-			}
-		}
-
 		public IEnumerator<EffectPass> GetEnumerator()
 		{
 			return passes.GetEnumerator();
@@ -92,16 +81,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		internal EffectTechniqueCollection()
 		{
-		}
-
-		public int Count
-		{
-			get { return list.Count; }
-		}
-
-		public EffectTechnique this[int index]
-		{
-			get { return list[index]; }
 		}
 
 		public EffectTechnique this[string name]

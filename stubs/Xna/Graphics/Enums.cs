@@ -8,14 +8,8 @@ namespace Microsoft.Xna.Framework.Graphics
 	{
 		Zero = 1,
 		One = 2,
-		SourceColor = 3,
-		InverseSourceColor = 4,
 		SourceAlpha = 5,
 		InverseSourceAlpha = 6,
-		DestinationAlpha = 7,
-		InverseDestinationAlpha = 8,
-		DestinationColor = 9,
-		InverseDestinationColor = 10,
 	}
 
 	// How a buffer is used; combined with |.
@@ -33,7 +27,6 @@ namespace Microsoft.Xna.Framework.Graphics
 	{
 		Target = 1,
 		DepthBuffer = 2,
-		Stencil = 4,
 	}
 
 	// Face culling.
@@ -47,20 +40,13 @@ namespace Microsoft.Xna.Framework.Graphics
 	// Depth-stencil buffer formats.
 	public enum DepthFormat
 	{
-		Unknown = -1,
-		Depth15Stencil1 = 56,
-		Depth16 = 54,
-		Depth24 = 51,
 		Depth24Stencil8 = 48,
-		Depth32 = 52,
 	}
 
 	// Kind of device.
 	public enum DeviceType
 	{
 		Hardware = 1,
-		Reference = 2,
-		NullReference = 4,
 	}
 
 	// Size of one index in an IndexBuffer.
@@ -74,21 +60,17 @@ namespace Microsoft.Xna.Framework.Graphics
 	public enum MultiSampleType
 	{
 		None = 0,
-		NonMaskable = 1,
 		TwoSamples = 2,
 		FourSamples = 4,
-		EightSamples = 8,
 	}
 
 	// Primitive topologies.
 	public enum PrimitiveType
 	{
 		PointList = 1,
-		LineList = 2,
 		LineStrip = 3,
 		TriangleList = 4,
 		TriangleStrip = 5,
-		TriangleFan = 6,
 	}
 
 	// Whether Begin/End save and restore the device state.
@@ -103,7 +85,6 @@ namespace Microsoft.Xna.Framework.Graphics
 	public enum SetDataOptions
 	{
 		None = 0,
-		Discard = 1,
 		NoOverwrite = 2,
 	}
 
@@ -120,8 +101,6 @@ namespace Microsoft.Xna.Framework.Graphics
 	public enum SpriteEffects
 	{
 		None = 0,
-		FlipHorizontally = 1,
-		FlipVertically = 256,
 	}
 
 	// Sprite sorting.
@@ -129,21 +108,12 @@ namespace Microsoft.Xna.Framework.Graphics
 	{
 		Deferred = 0,
 		Immediate = 1,
-		Texture = 2,
-		BackToFront = 3,
-		FrontToBack = 4,
 	}
 
 	// Pixel formats.
 	public enum SurfaceFormat
 	{
-		Unknown = -1,
 		Color = 1,
-		Bgr32 = 2,
-		Bgr565 = 3,
-		Single = 34,
-		HalfVector4 = 43,
-		Vector4 = 40,
 	}
 
 	// Texture creation options.
@@ -160,38 +130,22 @@ namespace Microsoft.Xna.Framework.Graphics
 		Single = 0,
 		Vector2 = 1,
 		Vector3 = 2,
-		Vector4 = 3,
 		Color = 4,
-		Byte4 = 5,
-		Short2 = 6,
-		Short4 = 7,
-		Unused = 17,
 	}
 
 	// Tessellation method of one vertex element.
 	public enum VertexElementMethod
 	{
 		Default = 0,
-		UV = 4,
-		LookUp = 5,
-		LookUpPresampled = 6,
 	}
 
 	// Meaning of one vertex element.
 	public enum VertexElementUsage
 	{
 		Position = 0,
-		BlendWeight = 1,
-		BlendIndices = 2,
 		Normal = 3,
-		PointSize = 4,
 		TextureCoordinate = 5,
-		Tangent = 6,
-		Binormal = 7,
-		TessellateFactor = 8,
 		Color = 10,
 		Fog = 11,
-		Depth = 12,
-		Sample = 13,
 	}
 }

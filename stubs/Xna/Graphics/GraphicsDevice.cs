@@ -88,10 +88,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		public bool IsDisposed { get; private set; }
 
-		public event EventHandler DeviceReset;
-
-		public event EventHandler Disposing;
-
 		// Makes the viewport and depth buffer match the presentation parameters again.
 		internal void Reset()
 		{
@@ -107,8 +103,6 @@ namespace Microsoft.Xna.Framework.Graphics
 			depthStencilBuffer = autoDepthStencilBuffer;
 			for (int i = 0; i < renderTargets.Length; i++)
 				renderTargets[i] = null;
-			if (DeviceReset != null)
-				DeviceReset(this, EventArgs.Empty);
 		}
 
 		private DepthStencilBuffer CreateAutoDepthStencilBuffer()
@@ -165,24 +159,11 @@ namespace Microsoft.Xna.Framework.Graphics
 			}
 		}
 
-		public RenderTarget GetRenderTarget(int renderTargetIndex)
-		{
-			if (renderTargetIndex < 0 || renderTargetIndex >= renderTargets.Length)
-				throw new ArgumentOutOfRangeException("renderTargetIndex");
-			return renderTargets[renderTargetIndex];
-		}
-
-		public void Present()
-		{
-		}
-
 		public void Dispose()
 		{
 			if (IsDisposed)
 				return;
 			IsDisposed = true;
-			if (Disposing != null)
-				Disposing(this, EventArgs.Empty);
 		}
 	}
 }

@@ -10,17 +10,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		// Device the resource was made for (null for blank content placeholders).
 		public GraphicsDevice GraphicsDevice { get; internal set; }
 
-		public string Name { get; set; }
-
-		public object Tag { get; set; }
-
-		public bool IsDisposed
-		{
-			get { return isDisposed; }
-		}
-
-		public event EventHandler Disposing;
-
 		public void Dispose()
 		{
 			Dispose(true);
@@ -32,8 +21,6 @@ namespace Microsoft.Xna.Framework.Graphics
 			if (isDisposed)
 				return;
 			isDisposed = true;
-			if (Disposing != null)
-				Disposing(this, EventArgs.Empty);
 		}
 	}
 }

@@ -34,18 +34,6 @@ namespace Microsoft.Xna.Framework.Graphics
 			: base(bones)
 		{
 		}
-
-		// Bone by name (null when there is none).
-		public ModelBone this[string boneName]
-		{
-			get
-			{
-				foreach (ModelBone bone in this)
-					if (bone.Name == boneName)
-						return bone;
-				return null;
-			}
-		}
 	}
 
 	// The effects of a mesh (BasicEffects for loaded models).
@@ -73,13 +61,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		public ModelEffectCollection Effects { get; private set; }
 
-		public object Tag { get; set; }
-
 		public void Draw()
-		{
-		}
-
-		public void Draw(SaveStateMode saveStateMode)
 		{
 		}
 	}
@@ -109,8 +91,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		public ModelMeshCollection Meshes { get; private set; }
 
-		public object Tag { get; set; }
-
 		// Each bone's transform times its parents', root last.
 		public void CopyAbsoluteBoneTransformsTo(Matrix[] destinationBoneTransforms)
 		{
@@ -126,14 +106,6 @@ namespace Microsoft.Xna.Framework.Graphics
 					absolute = absolute * parent.Transform;
 				destinationBoneTransforms[i] = absolute;
 			}
-		}
-
-		public void CopyBoneTransformsTo(Matrix[] destinationBoneTransforms)
-		{
-			if (destinationBoneTransforms == null)
-				throw new ArgumentNullException("destinationBoneTransforms");
-			for (int i = 0; i < Bones.Count; i++)
-				destinationBoneTransforms[i] = Bones[i].Transform;
 		}
 	}
 }

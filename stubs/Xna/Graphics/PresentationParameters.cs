@@ -36,13 +36,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		public bool IsFullScreen { get; set; }
 
-		public IntPtr DeviceWindowHandle { get; set; }
-
-		public PresentationParameters Clone()
-		{
-			return (PresentationParameters)MemberwiseClone();
-		}
-
 		public void Dispose()
 		{
 		}

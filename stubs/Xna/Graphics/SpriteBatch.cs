@@ -1,7 +1,6 @@
 // Stand-in for XNA Framework 3.1: the sprite batch (plain; sprites are not drawn). DrawString hands
 // its text to the text screen, which is what the user sees.
 using System;
-using System.Text;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
@@ -12,19 +11,7 @@ namespace Microsoft.Xna.Framework.Graphics
 			GraphicsDevice = graphicsDevice;
 		}
 
-		public void Begin()
-		{
-		}
-
-		public void Begin(SpriteBlendMode blendMode)
-		{
-		}
-
 		public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode)
-		{
-		}
-
-		public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode, Matrix transformMatrix)
 		{
 		}
 
@@ -36,18 +23,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		{
 		}
 
-		public void Draw(Texture2D texture, Vector2 position, Color color)
-		{
-		}
-
-		public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color)
-		{
-		}
-
-		public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color)
-		{
-		}
-
 		public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, SpriteEffects effects, float layerDepth)
 		{
 		}
@@ -56,38 +31,9 @@ namespace Microsoft.Xna.Framework.Graphics
 		{
 		}
 
-		public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
-		{
-		}
-
-		public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
-		{
-			Show(text);
-		}
-
 		public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
 		{
 			Show(text);
-		}
-
-		public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
-		{
-			Show(text);
-		}
-
-		public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color)
-		{
-			Show(text == null ? null : text.ToString());
-		}
-
-		public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
-		{
-			Show(text == null ? null : text.ToString());
-		}
-
-		public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
-		{
-			Show(text == null ? null : text.ToString());
 		}
 
 		// Text goes to the screen-as-text; a null text is skipped.

@@ -1,7 +1,6 @@
 // Stand-in for XNA Framework 3.1: a sprite font (plain; no glyphs). MeasureString gives a plausible
 // size: each character is about half a line wide (plus Spacing), each line LineSpacing high.
 using System;
-using System.Text;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
@@ -21,20 +20,11 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		public float Spacing { get; set; }
 
-		public char? DefaultCharacter { get; set; }
-
 		public Vector2 MeasureString(string text)
 		{
 			if (text == null)
 				throw new ArgumentNullException("text");
 			return Measure(text);
-		}
-
-		public Vector2 MeasureString(StringBuilder text)
-		{
-			if (text == null)
-				throw new ArgumentNullException("text");
-			return Measure(text.ToString());
 		}
 
 		// Widest line by number of lines. Never zero high, so callers may divide by Y.

@@ -28,11 +28,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		{
 		}
 
-		public Texture2D(GraphicsDevice graphicsDevice, int width, int height)
-			: this(graphicsDevice, width, height, 1, TextureUsage.None, SurfaceFormat.Color)
-		{
-		}
-
 		public Texture2D(GraphicsDevice graphicsDevice, int width, int height, int numberLevels, TextureUsage usage, SurfaceFormat format)
 		{
 			GraphicsDevice = graphicsDevice;
@@ -55,12 +50,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
 		// Pixels are accepted and dropped.
 		public void SetData<T>(T[] data) where T : struct
-		{
-			if (data == null)
-				throw new ArgumentNullException("data");
-		}
-
-		public void SetData<T>(T[] data, int startIndex, int elementCount, SetDataOptions options) where T : struct
 		{
 			if (data == null)
 				throw new ArgumentNullException("data");

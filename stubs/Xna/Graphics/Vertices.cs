@@ -23,18 +23,6 @@ namespace Microsoft.Xna.Framework.Graphics
 			this.elementUsage = elementUsage;
 			this.usageIndex = usageIndex;
 		}
-
-		public short Stream { get { return stream; } set { stream = value; } }
-
-		public short Offset { get { return offset; } set { offset = value; } }
-
-		public VertexElementFormat VertexElementFormat { get { return elementFormat; } set { elementFormat = value; } }
-
-		public VertexElementMethod VertexElementMethod { get { return elementMethod; } set { elementMethod = value; } }
-
-		public VertexElementUsage VertexElementUsage { get { return elementUsage; } set { elementUsage = value; } }
-
-		public byte UsageIndex { get { return usageIndex; } set { usageIndex = value; } }
 	}
 
 	// A vertex layout for the device.
@@ -48,11 +36,6 @@ namespace Microsoft.Xna.Framework.Graphics
 				throw new ArgumentNullException("elements");
 			GraphicsDevice = graphicsDevice;
 			this.elements = (VertexElement[])elements.Clone();
-		}
-
-		public VertexElement[] GetVertexElements()
-		{
-			return (VertexElement[])elements.Clone();
 		}
 	}
 
@@ -91,12 +74,6 @@ namespace Microsoft.Xna.Framework.Graphics
 			new VertexElement(0, 0, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0),
 			new VertexElement(0, 12, VertexElementFormat.Vector2, VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 0),
 		};
-
-		public VertexPositionTexture(Vector3 position, Vector2 textureCoordinate)
-		{
-			Position = position;
-			TextureCoordinate = textureCoordinate;
-		}
 
 		public static int SizeInBytes
 		{

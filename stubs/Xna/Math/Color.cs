@@ -12,11 +12,6 @@ namespace Microsoft.Xna.Framework.Graphics
 	{
 		private uint packedValue;
 
-		public Color(byte r, byte g, byte b)
-		{
-			packedValue = Pack(r, g, b, 255);
-		}
-
 		public Color(byte r, byte g, byte b, byte a)
 		{
 			packedValue = Pack(r, g, b, a);
@@ -40,11 +35,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		public Color(Vector4 vector)
 		{
 			packedValue = Pack(ToByte(vector.X), ToByte(vector.Y), ToByte(vector.Z), ToByte(vector.W));
-		}
-
-		public Color(Color rgb, byte a)
-		{
-			packedValue = Pack(rgb.R, rgb.G, rgb.B, a);
 		}
 
 		public Color(Color rgb, float a)
@@ -108,12 +98,6 @@ namespace Microsoft.Xna.Framework.Graphics
 			set { packedValue = (packedValue & 0x00FFFFFFu) | ((uint)value << 24); }
 		}
 
-		public uint PackedValue
-		{
-			get { return packedValue; }
-			set { packedValue = value; }
-		}
-
 		public Vector3 ToVector3()
 		{
 			return new Vector3(R / 255f, G / 255f, B / 255f);
@@ -174,7 +158,6 @@ namespace Microsoft.Xna.Framework.Graphics
 		}
 
 		public static Color TransparentBlack { get { return Named(0x00000000u); } }
-		public static Color TransparentWhite { get { return Named(0x00FFFFFFu); } }
 		public static Color Beige { get { return Named(0xFFF5F5DCu); } }
 		public static Color Black { get { return Named(0xFF000000u); } }
 		public static Color Blue { get { return Named(0xFF0000FFu); } }

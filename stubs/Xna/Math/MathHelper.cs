@@ -14,28 +14,5 @@ namespace Microsoft.Xna.Framework
 		{
 			return (float)(degrees * (Math.PI / 180.0));
 		}
-
-		public static float ToDegrees(float radians)
-		{
-			return (float)(radians * (180.0 / Math.PI));
-		}
-
-		public static float Clamp(float value, float min, float max)
-		{
-			if (value > max)
-			{
-				value = max;
-			}
-			if (value < min)
-			{
-				value = min;
-			}
-			return value;
-		}
-
-		public static float Lerp(float value1, float value2, float amount)
-		{
-			return value1 + (value2 - value1) * amount;
-		}
 	}
 }

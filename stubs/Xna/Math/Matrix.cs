@@ -55,11 +55,6 @@ namespace Microsoft.Xna.Framework
 			return m;
 		}
 
-		public static Matrix CreateTranslation(float xPosition, float yPosition, float zPosition)
-		{
-			return CreateTranslation(new Vector3(xPosition, yPosition, zPosition));
-		}
-
 		public static Matrix CreateScale(float scale)
 		{
 			Matrix m = identity;
@@ -171,16 +166,6 @@ namespace Microsoft.Xna.Framework
 				0f, 0f, nearPlaneDistance * farPlaneDistance / range, 0f);
 		}
 
-		public static Matrix CreateOrthographic(float width, float height, float zNearPlane, float zFarPlane)
-		{
-			float range = zNearPlane - zFarPlane;
-			return new Matrix(
-				2f / width, 0f, 0f, 0f,
-				0f, 2f / height, 0f, 0f,
-				0f, 0f, 1f / range, 0f,
-				0f, 0f, zNearPlane / range, 1f);
-		}
-
 		// Mirror through the (normalised) plane: p' = p - 2 (n.p + d) n.
 		public static Matrix CreateReflection(Plane value)
 		{
@@ -200,23 +185,6 @@ namespace Microsoft.Xna.Framework
 				matrix.M12, matrix.M22, matrix.M32, matrix.M42,
 				matrix.M13, matrix.M23, matrix.M33, matrix.M43,
 				matrix.M14, matrix.M24, matrix.M34, matrix.M44);
-		}
-
-		public float Determinant()
-		{
-			float s0 = M11 * M22 - M21 * M12;
-			float s1 = M11 * M23 - M21 * M13;
-			float s2 = M11 * M24 - M21 * M14;
-			float s3 = M12 * M23 - M22 * M13;
-			float s4 = M12 * M24 - M22 * M14;
-			float s5 = M13 * M24 - M23 * M14;
-			float c5 = M33 * M44 - M43 * M34;
-			float c4 = M32 * M44 - M42 * M34;
-			float c3 = M32 * M43 - M42 * M33;
-			float c2 = M31 * M44 - M41 * M34;
-			float c1 = M31 * M43 - M41 * M33;
-			float c0 = M31 * M42 - M41 * M32;
-			return s0 * c5 - s1 * c4 + s2 * c3 + s3 * c2 - s4 * c1 + s5 * c0;
 		}
 
 		// Inverse by 2x2 sub-determinants (Laplace expansion over the first two rows).
@@ -261,11 +229,6 @@ namespace Microsoft.Xna.Framework
 			r.M43 = (-m.M41 * s3 + m.M42 * s1 - m.M43 * s0) * inv;
 			r.M44 = (m.M31 * s3 - m.M32 * s1 + m.M33 * s0) * inv;
 			return r;
-		}
-
-		public static Matrix Multiply(Matrix matrix1, Matrix matrix2)
-		{
-			return matrix1 * matrix2;
 		}
 
 		public static Matrix operator *(Matrix a, Matrix b)

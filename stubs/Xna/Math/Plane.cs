@@ -13,18 +13,6 @@ namespace Microsoft.Xna.Framework
 		public Vector3 Normal;
 		public float D;
 
-		public Plane(float a, float b, float c, float d)
-		{
-			Normal = new Vector3(a, b, c);
-			D = d;
-		}
-
-		public Plane(Vector3 normal, float d)
-		{
-			Normal = normal;
-			D = d;
-		}
-
 		public Plane(Vector4 value)
 		{
 			Normal = new Vector3(value.X, value.Y, value.Z);
@@ -46,11 +34,6 @@ namespace Microsoft.Xna.Framework
 		{
 			value.Normalize();
 			return value;
-		}
-
-		public float DotCoordinate(Vector3 value)
-		{
-			return Vector3.Dot(Normal, value) + D;
 		}
 
 		public static bool operator ==(Plane lhs, Plane rhs)

@@ -14,24 +14,12 @@ namespace Microsoft.Xna.Framework
 		public float Z;
 		public float W;
 
-		private static readonly Quaternion identity = new Quaternion(0f, 0f, 0f, 1f);
-
-		public static Quaternion Identity { get { return identity; } }
-
 		public Quaternion(float x, float y, float z, float w)
 		{
 			X = x;
 			Y = y;
 			Z = z;
 			W = w;
-		}
-
-		public Quaternion(Vector3 vectorPart, float scalarPart)
-		{
-			X = vectorPart.X;
-			Y = vectorPart.Y;
-			Z = vectorPart.Z;
-			W = scalarPart;
 		}
 
 		public float Length()
@@ -46,12 +34,6 @@ namespace Microsoft.Xna.Framework
 			Y *= inv;
 			Z *= inv;
 			W *= inv;
-		}
-
-		public static Quaternion Normalize(Quaternion quaternion)
-		{
-			quaternion.Normalize();
-			return quaternion;
 		}
 
 		public static Quaternion CreateFromAxisAngle(Vector3 axis, float angle)

@@ -14,10 +14,6 @@ namespace Microsoft.Xna.Framework
 		public int Width;
 		public int Height;
 
-		private static readonly Rectangle empty = new Rectangle(0, 0, 0, 0);
-
-		public static Rectangle Empty { get { return empty; } }
-
 		public Rectangle(int x, int y, int width, int height)
 		{
 			X = x;
@@ -27,14 +23,7 @@ namespace Microsoft.Xna.Framework
 		}
 
 		public int Left { get { return X; } }
-		public int Right { get { return X + Width; } }
 		public int Top { get { return Y; } }
-		public int Bottom { get { return Y + Height; } }
-
-		public bool Contains(int x, int y)
-		{
-			return x >= X && x < X + Width && y >= Y && y < Y + Height;
-		}
 
 		public static bool operator ==(Rectangle a, Rectangle b)
 		{

@@ -14,13 +14,9 @@ namespace Microsoft.Xna.Framework
 
 		private static readonly Vector2 zero = new Vector2(0f, 0f);
 		private static readonly Vector2 one = new Vector2(1f, 1f);
-		private static readonly Vector2 unitX = new Vector2(1f, 0f);
-		private static readonly Vector2 unitY = new Vector2(0f, 1f);
 
 		public static Vector2 Zero { get { return zero; } }
 		public static Vector2 One { get { return one; } }
-		public static Vector2 UnitX { get { return unitX; } }
-		public static Vector2 UnitY { get { return unitY; } }
 
 		public Vector2(float x, float y)
 		{
@@ -39,22 +35,11 @@ namespace Microsoft.Xna.Framework
 			return (float)Math.Sqrt(X * X + Y * Y);
 		}
 
-		public float LengthSquared()
-		{
-			return X * X + Y * Y;
-		}
-
 		public void Normalize()
 		{
 			float inv = 1f / (float)Math.Sqrt(X * X + Y * Y);
 			X *= inv;
 			Y *= inv;
-		}
-
-		public static Vector2 Normalize(Vector2 value)
-		{
-			value.Normalize();
-			return value;
 		}
 
 		public static float Distance(Vector2 value1, Vector2 value2)
@@ -69,13 +54,6 @@ namespace Microsoft.Xna.Framework
 			result = Distance(value1, value2);
 		}
 
-		public static float DistanceSquared(Vector2 value1, Vector2 value2)
-		{
-			float dx = value1.X - value2.X;
-			float dy = value1.Y - value2.Y;
-			return dx * dx + dy * dy;
-		}
-
 		public static float Dot(Vector2 value1, Vector2 value2)
 		{
 			return value1.X * value2.X + value1.Y * value2.Y;
@@ -84,11 +62,6 @@ namespace Microsoft.Xna.Framework
 		public static void Dot(ref Vector2 value1, ref Vector2 value2, out float result)
 		{
 			result = value1.X * value2.X + value1.Y * value2.Y;
-		}
-
-		public static Vector2 Add(Vector2 value1, Vector2 value2)
-		{
-			return new Vector2(value1.X + value2.X, value1.Y + value2.Y);
 		}
 
 		public static void Add(ref Vector2 value1, ref Vector2 value2, out Vector2 result)
@@ -104,16 +77,6 @@ namespace Microsoft.Xna.Framework
 		public static void Subtract(ref Vector2 value1, ref Vector2 value2, out Vector2 result)
 		{
 			result = new Vector2(value1.X - value2.X, value1.Y - value2.Y);
-		}
-
-		public static Vector2 Min(Vector2 value1, Vector2 value2)
-		{
-			return new Vector2(Math.Min(value1.X, value2.X), Math.Min(value1.Y, value2.Y));
-		}
-
-		public static Vector2 Max(Vector2 value1, Vector2 value2)
-		{
-			return new Vector2(Math.Max(value1.X, value2.X), Math.Max(value1.Y, value2.Y));
 		}
 
 		public static Vector2 Lerp(Vector2 value1, Vector2 value2, float amount)
@@ -157,11 +120,6 @@ namespace Microsoft.Xna.Framework
 		public static Vector2 operator -(Vector2 value)
 		{
 			return new Vector2(-value.X, -value.Y);
-		}
-
-		public static Vector2 operator *(Vector2 value1, Vector2 value2)
-		{
-			return new Vector2(value1.X * value2.X, value1.Y * value2.Y);
 		}
 
 		public static Vector2 operator *(Vector2 value, float scaleFactor)

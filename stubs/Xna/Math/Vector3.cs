@@ -17,17 +17,11 @@ namespace Microsoft.Xna.Framework
 		private static readonly Vector3 one = new Vector3(1f, 1f, 1f);
 		private static readonly Vector3 up = new Vector3(0f, 1f, 0f);
 		private static readonly Vector3 down = new Vector3(0f, -1f, 0f);
-		private static readonly Vector3 unitX = new Vector3(1f, 0f, 0f);
-		private static readonly Vector3 unitY = new Vector3(0f, 1f, 0f);
-		private static readonly Vector3 unitZ = new Vector3(0f, 0f, 1f);
 
 		public static Vector3 Zero { get { return zero; } }
 		public static Vector3 One { get { return one; } }
 		public static Vector3 Up { get { return up; } }
 		public static Vector3 Down { get { return down; } }
-		public static Vector3 UnitX { get { return unitX; } }
-		public static Vector3 UnitY { get { return unitY; } }
-		public static Vector3 UnitZ { get { return unitZ; } }
 
 		public Vector3(float x, float y, float z)
 		{
@@ -43,21 +37,9 @@ namespace Microsoft.Xna.Framework
 			Z = z;
 		}
 
-		public Vector3(float value)
-		{
-			X = value;
-			Y = value;
-			Z = value;
-		}
-
 		public float Length()
 		{
 			return (float)Math.Sqrt(X * X + Y * Y + Z * Z);
-		}
-
-		public float LengthSquared()
-		{
-			return X * X + Y * Y + Z * Z;
 		}
 
 		public void Normalize()
@@ -85,11 +67,6 @@ namespace Microsoft.Xna.Framework
 				vector1.Y * vector2.Z - vector1.Z * vector2.Y,
 				vector1.Z * vector2.X - vector1.X * vector2.Z,
 				vector1.X * vector2.Y - vector1.Y * vector2.X);
-		}
-
-		public static float Distance(Vector3 value1, Vector3 value2)
-		{
-			return (value1 - value2).Length();
 		}
 
 		public static Vector3 Lerp(Vector3 value1, Vector3 value2, float amount)
@@ -144,11 +121,6 @@ namespace Microsoft.Xna.Framework
 		}
 
 		public static Vector3 operator *(Vector3 value, float scaleFactor)
-		{
-			return new Vector3(value.X * scaleFactor, value.Y * scaleFactor, value.Z * scaleFactor);
-		}
-
-		public static Vector3 operator *(float scaleFactor, Vector3 value)
 		{
 			return new Vector3(value.X * scaleFactor, value.Y * scaleFactor, value.Z * scaleFactor);
 		}

@@ -14,12 +14,6 @@ namespace Microsoft.Xna.Framework
 		public float Z;
 		public float W;
 
-		private static readonly Vector4 zero = new Vector4(0f, 0f, 0f, 0f);
-		private static readonly Vector4 one = new Vector4(1f, 1f, 1f, 1f);
-
-		public static Vector4 Zero { get { return zero; } }
-		public static Vector4 One { get { return one; } }
-
 		public Vector4(float x, float y, float z, float w)
 		{
 			X = x;

@@ -14,47 +14,10 @@ namespace Microsoft.Xna.Framework.Media
 
 	public static class MediaPlayer
 	{
-		private static float volume = 1f;
-		private static MediaState state = MediaState.Stopped;
-
 		// No user music is playing, so the game may play its own.
 		public static bool GameHasControl
 		{
 			get { return true; }
-		}
-
-		public static float Volume
-		{
-			get { return volume; }
-			set { volume = MathHelper.Clamp(value, 0f, 1f); }
-		}
-
-		public static bool IsMuted { get; set; }
-
-		public static bool IsRepeating { get; set; }
-
-		public static bool IsShuffled { get; set; }
-
-		public static MediaState State
-		{
-			get { return state; }
-		}
-
-		public static void Pause()
-		{
-			if (state == MediaState.Playing)
-				state = MediaState.Paused;
-		}
-
-		public static void Resume()
-		{
-			if (state == MediaState.Paused)
-				state = MediaState.Playing;
-		}
-
-		public static void Stop()
-		{
-			state = MediaState.Stopped;
 		}
 	}
 }

@@ -41,14 +41,7 @@ namespace Microsoft.Xna.Framework.Media
 			Volume = 1f;
 		}
 
-		public Video Video
-		{
-			get { return video; }
-		}
-
 		public bool IsLooped { get; set; }
-
-		public bool IsMuted { get; set; }
 
 		public float Volume { get; set; }
 
@@ -66,23 +59,6 @@ namespace Microsoft.Xna.Framework.Media
 			}
 		}
 
-		// Time into the video, following the real clock while playing.
-		public TimeSpan PlayPosition
-		{
-			get
-			{
-				if (video == null)
-					return TimeSpan.Zero;
-				CheckEnd();
-				if (stoppedAtEnd)
-					return TimeSpan.Zero;
-				TimeSpan elapsed = clock.Elapsed;
-				if (IsLooped && video.Duration > TimeSpan.Zero)
-					return TimeSpan.FromTicks(elapsed.Ticks % video.Duration.Ticks);
-				return elapsed;
-			}
-		}
-
 		public void Play(Video video)
 		{
 			if (video == null)
@@ -90,17 +66,6 @@ namespace Microsoft.Xna.Framework.Media
 			this.video = video;
 			stoppedAtEnd = false;
 			clock.Restart();
-		}
-
-		public void Pause()
-		{
-			clock.Stop();
-		}
-
-		public void Resume()
-		{
-			if (video != null && !stoppedAtEnd)
-				clock.Start();
 		}
 
 		public void Stop()

@@ -18,11 +18,6 @@ namespace Microsoft.Xna.Framework.Storage
 			get { return path; }
 		}
 
-		public bool IsDisposed
-		{
-			get { return isDisposed; }
-		}
-
 		public void Dispose()
 		{
 			isDisposed = true;
