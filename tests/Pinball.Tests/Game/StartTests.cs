@@ -14,7 +14,8 @@ namespace Pinball.Tests
 			try
 			{
 				Assert.Equal(EGameState.InTitleScreen, game.GameState);
-				Assert.Contains("Press Start", TextScreenLines());
+				// The title fades in after a second.
+				GameHarness.Until(game, () => TextScreenLines().Contains("Press Start"), 120);
 
 				GameScene scene = IDLookup<GameScene>.Lookup["Scene"];
 				Assert.NotEmpty(scene.GetObjectCollection("Walls").ObjectCollection.GetObjectList());
