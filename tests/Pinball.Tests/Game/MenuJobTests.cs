@@ -35,6 +35,17 @@ namespace Pinball.Tests
 			GameHarness.Press(game, Buttons.A);
 		}
 
+		// For work done on the physics thread, which runs on the clock, not on ticks.
+		static void WaitFor(PinballGame game, Func<bool> condition)
+		{
+			for (int i = 0; i < 300 && !condition(); i++)
+			{
+				game.Tick(GameHarness.Frame);
+				System.Threading.Thread.Sleep(10);
+			}
+			Assert.True(condition());
+		}
+
 		static EJumbotronMode Mode(PinballGame game)
 		{
 			return game.Jumbotron.JumbotronMode;
@@ -70,7 +81,7 @@ namespace Pinball.Tests
 		}
 
 		[Fact]
-		public void MainMenuMovesWithUpAndDownIgnoresBAndRunsTheAttractLights()
+		public void MainMenuMovesWithUpAndDownAndIgnoresB()
 		{
 			PinballGame game = GameHarness.StartToMainMenu();
 			try
@@ -137,12 +148,11 @@ namespace Pinball.Tests
 				foreach (EGameType type in Enum.GetValues(typeof(EGameType)))
 				{
 					StartGame(game, type == EGameType.BeTheBall ? 0 : 1);
-					GameHarness.Frames(game, 30);
+					WaitFor(game, () => !game.Player.Body.Drained);
 					Assert.Equal(type, game.GameType);
 					Assert.Equal(EJumbotronMode.InGame, Mode(game));
 					Assert.Equal(type == EGameType.MultiBallMania ? "Score:  | 0 | Time:  | 120" : "Score:  | 0 | Balls:  | 3", GameHarness.Screen);
 					Assert.True(game.PowerEnabled);
-					Assert.False(game.Player.Body.Drained);
 					Assert.InRange(game.Player.Body.BodyBody.Position.X, 45f, 55f);
 
 					GameHarness.Press(game, Buttons.Start);
@@ -373,17 +383,16 @@ namespace Pinball.Tests
 				Assert.True(game.Paused);
 				Assert.Equal("Continue Game | Quit Game | Options | Show Controls | Show Score Overview", GameHarness.Screen);
 
-				// The ball rests on the plunger but still moves a little each step.
-				System.Threading.Thread.Sleep(50);
-				Vector2 before = game.Player.Body.BodyBody.Position;
+				// Work queued for the physics thread waits while paused.
+				bool ran = false;
+				game.PhysicsDispatcher.Dispatch(() => ran = true);
 				System.Threading.Thread.Sleep(300);
-				Assert.Equal(before, game.Player.Body.BodyBody.Position);
+				Assert.False(ran);
 
 				Select(game, 0);
 				Assert.Equal(EGameState.InGame, game.GameState);
 				Assert.False(game.Paused);
-				System.Threading.Thread.Sleep(300);
-				Assert.NotEqual(before, game.Player.Body.BodyBody.Position);
+				WaitFor(game, () => ran);
 			}
 			finally
 			{
