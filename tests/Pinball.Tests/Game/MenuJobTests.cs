@@ -89,7 +89,7 @@ namespace Pinball.Tests
 				GameHarness.Press(game, Buttons.B);
 				Assert.Equal(EJumbotronMode.MainMenu, Mode(game));
 
-				// Up from Play wraps to Exit; down, down from Play is Hi Scores.
+				// Up from Play wraps to Exit; down from Exit wraps to Play, so three downs reach Hi Scores.
 				Select(game, 0);
 				Assert.Equal(EJumbotronMode.GameModeMenu, Mode(game));
 				GameHarness.Press(game, Buttons.B);
