@@ -36,11 +36,11 @@ namespace Microsoft.Xna.Framework.Graphics
 			Show(text, color);
 		}
 
-		// Text goes to the screen-as-text; a null text, or one drawn fully transparent (faded out), is
+		// Text goes to the screen-as-text; a blank text, or one drawn fully transparent (faded out), is
 		// skipped, since nobody would see it.
 		private static void Show(string text, Color color)
 		{
-			if (text != null && color.A != 0)
+			if (!string.IsNullOrWhiteSpace(text) && color.A != 0)
 				TextScreen.Add(text);
 		}
 	}
