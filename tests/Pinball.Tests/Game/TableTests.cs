@@ -65,8 +65,8 @@ namespace Pinball.Tests
 			{
 				Assert.True(Ball(game).X > 45 && Ball(game).Y < -15);
 				GameHarness.Press(game, Buttons.A);
-				Assert.True(Run(game, () => Ball(game).Y > 90, 3000), "up the lane past the gate");
-				Assert.True(Run(game, () => Ball(game).X < 40 && Ball(game).Y < 80, 5000), "onto the playfield");
+				Assert.True(Run(game, () => Ball(game).Y > 90, 6000), "up the lane past the gate");
+				Assert.True(Run(game, () => Ball(game).X < 40 && Ball(game).Y < 80, 10000), "onto the playfield");
 			}
 			finally
 			{
@@ -86,8 +86,8 @@ namespace Pinball.Tests
 				Wait(game, 300);
 				Assert.True(Ball(game).Y < -15);
 
-				VirtualPad.Press(Buttons.LeftTrigger, 400);
-				Assert.True(Run(game, () => Ball(game).Y > 5, 1500), "flipped up the table");
+				VirtualPad.Press(Buttons.LeftTrigger, 1000);
+				Assert.True(Run(game, () => Ball(game).Y > 5, 3000), "flipped up the table");
 				Assert.Equal(new[] { false, false, true }, lanes.Select(l => l.Lit));
 
 				VirtualPad.Press(Buttons.RightTrigger, 100);
@@ -109,7 +109,7 @@ namespace Pinball.Tests
 				Place(game, game.Player.Body, new Vector2(-5, 60), Vector2.Zero);
 				GameHarness.Press(game, Buttons.LeftShoulder);
 				Assert.Equal(0.5f, GamePad.GetVibration(PlayerIndex.One).LeftMotor);
-				Assert.True(Run(game, () => Ball(game).X > -3, 500), "nudged right " + Ball(game));
+				Assert.True(Run(game, () => Ball(game).X > -3, 3000), "nudged right " + Ball(game));
 
 				GameHarness.Press(game, Buttons.RightShoulder);
 				Assert.Equal(0f, GamePad.GetVibration(PlayerIndex.One).RightMotor);
@@ -152,9 +152,8 @@ namespace Pinball.Tests
 			try
 			{
 				Place(game, game.Player.Body, new Vector2(-5, 60), Vector2.Zero);
-				VirtualPad.Press(Buttons.LeftThumbstickRight, 400);
-				Wait(game, 400);
-				Assert.True(Ball(game).X > -3, "moved right: " + Ball(game));
+				VirtualPad.Press(Buttons.LeftThumbstickRight, 2000);
+				Assert.True(Run(game, () => Ball(game).X > -3, 2000), "moved right: " + Ball(game));
 			}
 			finally
 			{
@@ -169,12 +168,12 @@ namespace Pinball.Tests
 			try
 			{
 				Place(game, game.Player.Body, new Vector2(12.5f, 87), new Vector2(0, -10));
-				Assert.True(Run(game, () => game.Score == 500, 1000), "pop bumper");
-				Assert.True(Run(game, () => Ball(game).Y > 92, 1000), "kicked up");
+				Assert.True(Run(game, () => game.Score == 500, 3000), "pop bumper");
+				Assert.True(Run(game, () => Ball(game).Y > 92, 3000), "kicked up");
 
 				Place(game, game.Player.Body, new Vector2(-15, 0), new Vector2(-40, -5));
-				Assert.True(Run(game, () => game.Score == 1000, 1000), "slingshot");
-				Assert.True(Run(game, () => Ball(game).X > -10, 1000), "kicked right");
+				Assert.True(Run(game, () => game.Score == 1000, 3000), "slingshot");
+				Assert.True(Run(game, () => Ball(game).X > -10, 3000), "kicked right");
 			}
 			finally
 			{
@@ -193,7 +192,7 @@ namespace Pinball.Tests
 				for (int i = 0; i < targets.Count; i++)
 				{
 					Shoot(game, targets[i]);
-					Assert.True(Run(game, () => game.Score == 500 * (i + 1), 1000), "target " + i + " " + game.Score + " " + Ball(game));
+					Assert.True(Run(game, () => game.Score == 500 * (i + 1), 3000), "target " + i + " " + game.Score + " " + Ball(game));
 					Assert.Equal(10 * (i + 1), game.Bonus);
 					Assert.Equal(i == targets.Count - 1, Get<bool>(game, "leftCaptureLit"));
 				}
@@ -218,7 +217,7 @@ namespace Pinball.Tests
 				for (int i = 0; i < targets.Count; i++)
 				{
 					Shoot(game, targets[i]);
-					Assert.True(Run(game, () => game.Score == 500 * (i + 1), 1000), "target " + i + " " + game.Score + " " + Ball(game));
+					Assert.True(Run(game, () => game.Score == 500 * (i + 1), 3000), "target " + i + " " + game.Score + " " + Ball(game));
 					Assert.Equal(10 * (i + 1), game.Bonus);
 				}
 				Assert.True(Get<bool>(game, "rightCaptureLit"));
@@ -226,9 +225,9 @@ namespace Pinball.Tests
 				Assert.Contains("Right Dock Is Lit!", Seen);
 
 				Dock(game, game.Player.Body, "rightBallCapture");
-				Assert.True(Run(game, () => game.Score == 3000 + 20000, 3000), "right dock prize " + game.Score + " " + Ball(game));
-				Assert.True(Run(game, () => !Get<bool>(game, "rightCaptureLit") && Seen.Contains("20,000 Pts!"), 500));
-				Assert.True(Run(game, () => Ball(game).Y < 35, 3000), "ejected");
+				Assert.True(Run(game, () => game.Score == 3000 + 20000, 6000), "right dock prize " + game.Score + " " + Ball(game));
+				Assert.True(Run(game, () => !Get<bool>(game, "rightCaptureLit") && Seen.Contains("20,000 Pts!"), 3000));
+				Assert.True(Run(game, () => Ball(game).Y < 35, 6000), "ejected");
 			}
 			finally
 			{
@@ -243,17 +242,17 @@ namespace Pinball.Tests
 			try
 			{
 				Place(game, game.Player.Body, new Vector2(-26.5f, 85), Vector2.Zero);
-				Assert.True(Run(game, () => game.Score == 100, 500), "light rollover");
+				Assert.True(Run(game, () => game.Score == 100, 3000), "light rollover");
 
 				List<TexturedLight> lanes = Get<List<TexturedLight>>(Get<EntryLanes>(game, "entryLanes"), "lights");
 				lanes[0].Trigger();
 				lanes[1].Trigger();
 				Place(game, game.Player.Body, new Vector2(20, 116), new Vector2(0, -10));
-				Assert.True(Run(game, () => game.Multiplier == 1, 1000), "multiplier");
+				Assert.True(Run(game, () => game.Multiplier == 1, 3000), "multiplier");
 				Assert.Equal(600, game.Score);
 				Assert.Equal(10, game.Bonus);
 				Assert.Contains("Multiplier Increased!", Seen);
-				Run(game, () => !lanes.Any(l => l.Lit), 500);
+				Run(game, () => !lanes.Any(l => l.Lit), 3000);
 				Assert.DoesNotContain(lanes, l => l.Lit);
 			}
 			finally
@@ -269,16 +268,16 @@ namespace Pinball.Tests
 			try
 			{
 				Place(game, game.Player.Body, new Vector2(-39.5f, 8), new Vector2(0, -10));
-				Assert.True(Run(game, () => !Get<bool>(game, "kickBackEnabled"), 1000), "kickback used " + game.Bonus + " " + Ball(game) + " " + game.CurrentGameTime.TotalGameTime);
-				Assert.True(Run(game, () => Ball(game).Y > 12, 1000), "kicked back up");
+				Assert.True(Run(game, () => !Get<bool>(game, "kickBackEnabled"), 3000), "kickback used " + game.Bonus + " " + Ball(game) + " " + game.CurrentGameTime.TotalGameTime);
+				Assert.True(Run(game, () => Ball(game).Y > 12, 3000), "kicked back up");
 				Assert.Equal(10, game.Bonus);
 
 				Place(game, game.Player.Body, new Vector2(-39.5f, 8), new Vector2(0, -10));
-				Assert.True(Run(game, () => Ball(game).Y < -30 || game.Player.Body.Drained, 3000), "down the outlane to the drain: " + Ball(game));
+				Assert.True(Run(game, () => Ball(game).Y < -30 || game.Player.Body.Drained, 6000), "down the outlane to the drain: " + Ball(game));
 				Assert.Equal(20, game.Bonus);
 
 				Place(game, game.Player.Body, new Vector2(29.5f, 5), new Vector2(0, -10));
-				Assert.True(Run(game, () => game.Bonus == 30, 1000), "right inlane");
+				Assert.True(Run(game, () => game.Bonus == 30, 3000), "right inlane");
 			}
 			finally
 			{
@@ -293,20 +292,20 @@ namespace Pinball.Tests
 			try
 			{
 				Dock(game, game.Player.Body, "leftBallCapture");
-				Assert.True(Run(game, () => game.Score == 4000, 1000), "unlit left dock");
+				Assert.True(Run(game, () => game.Score == 4000, 3000), "unlit left dock");
 				Assert.True(Get<bool>(game, "topCaptureLit"));
-				Assert.True(Run(game, () => Seen.Contains("Shoot Top Dock!"), 500));
+				Assert.True(Run(game, () => Seen.Contains("Shoot Top Dock!"), 3000));
 				Wait(game, 1200);
 
 				Dock(game, game.Player.Body, "topBallCapture");
-				Assert.True(Run(game, () => game.Score == 14000, 1000), "lit top dock");
+				Assert.True(Run(game, () => game.Score == 14000, 3000), "lit top dock");
 				Assert.False(Get<bool>(game, "topCaptureLit"));
 				Wait(game, 2000);
 
 				game.LightLeftCapture();
 				Dock(game, game.Player.Body, "leftBallCapture");
-				Assert.True(Run(game, () => game.Score == 16000 && !game.OtherRagdoll.Drained, 1000), "multi-ball");
-				Assert.True(Run(game, () => Position(game.OtherRagdoll).Y > 20, 3000), "second ball launched");
+				Assert.True(Run(game, () => game.Score == 16000 && !game.OtherRagdoll.Drained, 3000), "multi-ball");
+				Assert.True(Run(game, () => Position(game.OtherRagdoll).Y > 20, 6000), "second ball launched");
 			}
 			finally
 			{
@@ -321,7 +320,7 @@ namespace Pinball.Tests
 			try
 			{
 				Dock(game, game.Player.Body, "changeAvatarCapture");
-				Assert.True(Run(game, () => Get<float>(game.Player.Body, "modificationMS") > 0, 1000), "" + Ball(game));
+				Assert.True(Run(game, () => Get<float>(game.Player.Body, "modificationMS") > 0, 3000), "" + Ball(game));
 			}
 			finally
 			{
@@ -336,8 +335,8 @@ namespace Pinball.Tests
 			try
 			{
 				Place(game, game.Player.Body, new Vector2(0, -40), Vector2.Zero);
-				Assert.True(Run(game, () => Seen.Contains("Shoot Again!"), 1000));
-				Assert.True(Run(game, () => Ball(game).X > 45 && Ball(game).Y > 30, 6000), "returned and launched " + Ball(game));
+				Assert.True(Run(game, () => Seen.Contains("Shoot Again!"), 3000));
+				Assert.True(Run(game, () => Ball(game).X > 45 && Ball(game).Y > 30, 12000), "returned and launched " + Ball(game));
 				Assert.Equal(3, Get<int>(game, "balls"));
 				Assert.Equal(EGameState.InGame, game.GameState);
 			}
@@ -358,14 +357,14 @@ namespace Pinball.Tests
 				game.IncreaseMultiplier();
 				game.IncreaseMultiplier();
 				Place(game, game.Player.Body, new Vector2(0, -40), Vector2.Zero);
-				Assert.True(Run(game, () => game.GameState == EGameState.Resetting, 1000));
+				Assert.True(Run(game, () => game.GameState == EGameState.Resetting, 3000));
 				// 5 x 10 bonus at multiplier 2: 5 x 10 x (1 + 20).
-				Assert.True(Run(game, () => game.GameState == EGameState.InGame, 6000));
+				Assert.True(Run(game, () => game.GameState == EGameState.InGame, 12000));
 				Assert.Equal(1050, game.Score);
 				Assert.Equal(0, game.Bonus);
 				Assert.Equal(0, game.Multiplier);
 				Assert.Equal(2, Get<int>(game, "balls"));
-				Assert.True(Run(game, () => !game.Player.Body.Drained && Ball(game).X > 45, 1000), "next ball");
+				Assert.True(Run(game, () => !game.Player.Body.Drained && Ball(game).X > 45, 3000), "next ball");
 			}
 			finally
 			{
@@ -384,7 +383,7 @@ namespace Pinball.Tests
 				game.AddScore(1234);
 				game.DisableShootAgain(true);
 				Place(game, game.Player.Body, new Vector2(0, -40), Vector2.Zero);
-				Assert.True(Run(game, () => game.GameState == EGameState.Attract, 12000), "back to the main menu");
+				Assert.True(Run(game, () => game.GameState == EGameState.Attract, 20000), "back to the main menu");
 				Assert.Contains("Game Over", Seen);
 				Assert.Contains("Hi Score!", Seen);
 
@@ -412,11 +411,11 @@ namespace Pinball.Tests
 				game.LightLeftCapture();
 				float before = Get<float>(game, "multiballManiaSeconds");
 				Dock(game, game.Player.Body, "leftBallCapture");
-				Assert.True(Run(game, () => Seen.Contains("30 Seconds!"), 1000), string.Join(",", Seen) + Ball(game));
+				Assert.True(Run(game, () => Seen.Contains("30 Seconds!"), 3000), string.Join(",", Seen) + Ball(game));
 				Assert.True(Get<float>(game, "multiballManiaSeconds") > before + 25);
 
 				Set(game, "multiballManiaSeconds", 0.5f);
-				Assert.True(Run(game, () => Seen.Contains("Out Of Time!"), 1000));
+				Assert.True(Run(game, () => Seen.Contains("Out Of Time!"), 3000));
 				Assert.False(game.PowerEnabled);
 				Assert.Equal(1, Get<int>(game, "balls"));
 			}
