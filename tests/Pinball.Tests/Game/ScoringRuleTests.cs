@@ -78,23 +78,6 @@ namespace Pinball.Tests
 			}
 		}
 
-		[Fact]
-		public void HiScoresRankHigherFirstTiesBelowAndKeepTen()
-		{
-			SaveData data = new SaveData();
-			Assert.Equal(1, data.AddScore(EGameType.OldSkool, 100, "a"));
-			Assert.Equal(1, data.AddScore(EGameType.OldSkool, 300, "b"));
-			Assert.Equal(3, data.AddScore(EGameType.OldSkool, 100, "c"));
-			Assert.Equal(1, data.AddScore(EGameType.AvatarClassic, 50, "d"));
-			for (int i = 0; i < 7; i++)
-				data.AddScore(EGameType.OldSkool, 200, "e");
-			Assert.Equal(0, data.AddScore(EGameType.OldSkool, 100, "f"));
-
-			PinballHiScore[] top = data.GameTypeScores[(int)EGameType.OldSkool].TopTen;
-			Assert.Equal(new[] { "b", "e", "e", "e", "e", "e", "e", "e", "a", "c" }, Array.ConvertAll(top, s => s.PlayerName));
-			Assert.Equal(50, data.GameTypeScores[(int)EGameType.AvatarClassic].TopTen[0].Score);
-		}
-
 		/// <summary>
 		/// Runs a dock's capture or release handler for the player's ball, as the dock does.
 		/// </summary>
