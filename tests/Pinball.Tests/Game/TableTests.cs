@@ -109,12 +109,12 @@ namespace Pinball.Tests
 				Place(game, game.Player.Body, new Vector2(-5, 60), Vector2.Zero);
 				GameHarness.Press(game, Buttons.LeftShoulder);
 				Assert.Equal(0.5f, GamePad.GetVibration(PlayerIndex.One).LeftMotor);
-				Assert.True(Run(game, () => Ball(game).X > -3, 3000), "nudged right " + Ball(game));
-
+				// A few frames (game time) later the next nudge is refused.
 				GameHarness.Press(game, Buttons.RightShoulder);
 				Assert.Equal(0f, GamePad.GetVibration(PlayerIndex.One).RightMotor);
+				Assert.True(Run(game, () => Ball(game).X > -3, 3000), "nudged right " + Ball(game));
 
-				Wait(game, 600);
+				GameHarness.Frames(game, 36);
 				GameHarness.Press(game, Buttons.RightShoulder);
 				Assert.Equal(0.5f, GamePad.GetVibration(PlayerIndex.One).RightMotor);
 			}
@@ -192,12 +192,11 @@ namespace Pinball.Tests
 				for (int i = 0; i < targets.Count; i++)
 				{
 					Shoot(game, targets[i]);
-					Assert.True(Run(game, () => game.Score == 500 * (i + 1), 3000), "target " + i + " " + game.Score + " " + Ball(game));
-					Assert.Equal(10 * (i + 1), game.Bonus);
-					Assert.Equal(i == targets.Count - 1, Get<bool>(game, "leftCaptureLit"));
+					// The physics thread scores, then adds the bonus and lights the dock.
+					Assert.True(Run(game, () => game.Score == 500 * (i + 1) && game.Bonus == 10 * (i + 1) &&
+						Get<bool>(game, "leftCaptureLit") == (i == targets.Count - 1), 3000), "target " + i + " " + game.Score + " " + Ball(game));
 				}
-				Assert.True(Get<bool>(game, "kickBackEnabled"));
-				Assert.Contains("Multi-Ball Is Lit!", Seen);
+				Assert.True(Run(game, () => Get<bool>(game, "kickBackEnabled") && Seen.Contains("Multi-Ball Is Lit!"), 3000));
 			}
 			finally
 			{
@@ -217,12 +216,10 @@ namespace Pinball.Tests
 				for (int i = 0; i < targets.Count; i++)
 				{
 					Shoot(game, targets[i]);
-					Assert.True(Run(game, () => game.Score == 500 * (i + 1), 3000), "target " + i + " " + game.Score + " " + Ball(game));
-					Assert.Equal(10 * (i + 1), game.Bonus);
+					Assert.True(Run(game, () => game.Score == 500 * (i + 1) && game.Bonus == 10 * (i + 1), 3000), "target " + i + " " + game.Score + " " + Ball(game));
 				}
-				Assert.True(Get<bool>(game, "rightCaptureLit"));
-				Assert.True(Get<bool>(game, "kickBackEnabled"));
-				Assert.Contains("Right Dock Is Lit!", Seen);
+				Assert.True(Run(game, () => Get<bool>(game, "rightCaptureLit") && Get<bool>(game, "kickBackEnabled") &&
+					Seen.Contains("Right Dock Is Lit!"), 3000));
 
 				Dock(game, game.Player.Body, "rightBallCapture");
 				Assert.True(Run(game, () => game.Score == 3000 + 20000, 6000), "right dock prize " + game.Score + " " + Ball(game));
@@ -248,10 +245,8 @@ namespace Pinball.Tests
 				lanes[0].Trigger();
 				lanes[1].Trigger();
 				Place(game, game.Player.Body, new Vector2(20, 116), new Vector2(0, -10));
-				Assert.True(Run(game, () => game.Multiplier == 1, 3000), "multiplier");
-				Assert.Equal(600, game.Score);
-				Assert.Equal(10, game.Bonus);
-				Assert.Contains("Multiplier Increased!", Seen);
+				Assert.True(Run(game, () => game.Multiplier == 1 && game.Score == 600 && game.Bonus == 10 &&
+					Seen.Contains("Multiplier Increased!"), 3000), "multiplier");
 				Run(game, () => !lanes.Any(l => l.Lit), 3000);
 				Assert.DoesNotContain(lanes, l => l.Lit);
 			}
@@ -292,14 +287,12 @@ namespace Pinball.Tests
 			try
 			{
 				Dock(game, game.Player.Body, "leftBallCapture");
-				Assert.True(Run(game, () => game.Score == 4000, 3000), "unlit left dock");
-				Assert.True(Get<bool>(game, "topCaptureLit"));
+				Assert.True(Run(game, () => game.Score == 4000 && Get<bool>(game, "topCaptureLit"), 3000), "unlit left dock");
 				Assert.True(Run(game, () => Seen.Contains("Shoot Top Dock!"), 3000));
 				Wait(game, 1200);
 
 				Dock(game, game.Player.Body, "topBallCapture");
-				Assert.True(Run(game, () => game.Score == 14000, 3000), "lit top dock");
-				Assert.False(Get<bool>(game, "topCaptureLit"));
+				Assert.True(Run(game, () => game.Score == 14000 && !Get<bool>(game, "topCaptureLit"), 3000), "lit top dock");
 				Wait(game, 2000);
 
 				game.LightLeftCapture();
