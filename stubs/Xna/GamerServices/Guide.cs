@@ -1,8 +1,9 @@
 // Stand-in for XNA Framework 3.1: Guide, the system overlay. The billing stand-in answers unpaid:
 // IsTrialMode is true, setting SimulateTrialMode changes nothing, and only the internal
-// SetTrialModeForTests can turn trial off. ShowMarketplace and ShowSignIn do nothing but count
-// their calls. The Guide is never visible. The storage-device selector completes at once: the
-// callback runs before BeginShowStorageDeviceSelector returns, and the result holds a device.
+// SetTrialModeForTests can turn trial off. ShowMarketplace and ShowSignIn only print, on the text
+// screen, what the Guide was asked to open, and count their calls. The Guide is never visible. The
+// storage-device selector completes at once: the callback runs before
+// BeginShowStorageDeviceSelector returns, and the result holds a device.
 using System;
 using System.Threading;
 using Microsoft.Xna.Framework.Storage;
@@ -53,11 +54,13 @@ namespace Microsoft.Xna.Framework.GamerServices
 		public static void ShowMarketplace(PlayerIndex player)
 		{
 			Interlocked.Increment(ref marketplaceShown);
+			TextScreen.PrintLine("Guide: marketplace");
 		}
 
 		public static void ShowSignIn(int paneCount, bool onlineOnly)
 		{
 			Interlocked.Increment(ref signInShown);
+			TextScreen.PrintLine("Guide: sign in");
 		}
 
 		public static IAsyncResult BeginShowStorageDeviceSelector(AsyncCallback callback, object state)
