@@ -120,7 +120,7 @@ namespace XmlDB
 				{
 					xmlWriter.WriteStartElement("ArrayOf" + typeStructure.ListType.FullName);
 				}
-				else if (expectedType != null && objType != expectedType)
+				else if (expectedType != null && objType != expectedType && !outputAsIDReference)
 				{
 					xmlWriter.WriteStartElement(expectedType.Name);
 					xmlWriter.WriteAttributeString("xsi", "type", null, objType.FullName);
@@ -140,8 +140,8 @@ namespace XmlDB
 			else if (typeStructure.IsIList)
 			{
 				// A list of references passes the flag down, so each item is written as just its
-				// ID.
-				foreach (object curObj in (System.Collections.IList)obj)
+				// ID; a null list of references is written with no items and loads back empty.
+				foreach (object curObj in (System.Collections.IList)obj ?? new object[0])
 				{
 					SerializeObject(curObj, xmlWriter, typeStructure.ListType, true, outputAsIDReference);
 				}
@@ -280,7 +280,9 @@ namespace XmlDB
 			}
 			else
 			{
-				return DeserializeObject(doc.DocumentElement, expectedType);
+				// Without an expected type the root element's name, the type's full name as
+				// Serialize writes it, gives the type.
+				return DeserializeObject(doc.DocumentElement, expectedType ?? GetType(doc.DocumentElement.Name));
 			}
 		}
 

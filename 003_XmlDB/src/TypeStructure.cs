@@ -101,13 +101,13 @@ namespace XmlDB
 			{
 				propertyStructures = new List<IPropertyOrFieldStructure>();
 
-				// Only public properties that can be both read and written are saved, and they
-				// come before fields, which sets the element order in the file.
+				// Only public properties that can be both read and written, indexers aside, are
+				// saved, and they come before fields, which sets the element order in the file.
 				PropertyInfo[] properties = type.GetProperties();
 
 				foreach (PropertyInfo property in properties)
 				{
-					if (property.CanRead && property.CanWrite)
+					if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
 					{
 						// First, check for ignore attributes
 						object[] customAttributes = property.GetCustomAttributes(typeof(XmlIgnoreAttribute), true);

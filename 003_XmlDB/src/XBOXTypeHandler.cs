@@ -136,9 +136,9 @@ namespace XmlDB
 	{
 		public override object ConvertTo(object obj, Type convertType)
 		{
-			// The parser below splits on commas and reads the parts as numbers, so the saved text
-			// must be plain comma-separated numbers to load back.
-			return ((Vector2)obj).ToString();
+			// Written as plain comma-separated numbers in the invariant culture, the form the
+			// parser below reads back, for example "1.5,2".
+			return String.Format(CultureInfo.InvariantCulture, "{0},{1}", ((Vector2)obj).X, ((Vector2)obj).Y);
 		}
 
 		public override object ConvertFrom(object data)
@@ -154,7 +154,7 @@ namespace XmlDB
 	{
 		public override object ConvertTo(object obj, Type convertType)
 		{
-			return ((Vector3)obj).ToString();
+			return String.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", ((Vector3)obj).X, ((Vector3)obj).Y, ((Vector3)obj).Z);
 		}
 
 		public override object ConvertFrom(object data)
@@ -171,7 +171,7 @@ namespace XmlDB
 	{
 		public override object ConvertTo(object obj, Type convertType)
 		{
-			return ((Color)obj).ToString();
+			return String.Format("{0},{1},{2},{3}", ((Color)obj).R, ((Color)obj).G, ((Color)obj).B, ((Color)obj).A);
 		}
 
 		public override object ConvertFrom(object data)
