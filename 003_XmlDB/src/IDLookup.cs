@@ -228,9 +228,9 @@ namespace XmlDB
 			if (SaveIndividually)
 			{
 				if (obj is IDNameObject)
-					SaveObjectToFile(obj, Path.Combine(DataLookup.DataDirectory, ObjectName) + "\\" + (obj as IDNameObject).Name + ".xml");
+					SaveObjectToFile(obj, Path.Combine(DataLookup.DataDirectory, ObjectName, (obj as IDNameObject).Name + ".xml"));
 				else
-					SaveObjectToFile(obj, Path.Combine(DataLookup.DataDirectory, ObjectName) + "\\" + obj.ID.ToString() + ".xml");
+					SaveObjectToFile(obj, Path.Combine(DataLookup.DataDirectory, ObjectName, obj.ID.ToString() + ".xml"));
 			}
 
 			// Cleared only after the add or update, so the first save of a new object takes the
@@ -330,13 +330,15 @@ namespace XmlDB
 
                 foreach (string filename in filenames)
                 {
-                    FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-                    T obj = (T)xmlSerializer.Deserialize(fs, typeof(T));
-                    obj.IsNew = false;
-                    // Temp saves are suppressed while loading; otherwise every loaded object would
-                    // be written back out as a recovery file.
-                    AddObject(obj, true, false, true);		// don't save temp object!
-                    fs.Close();
+                    using (FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    {
+                        T obj = (T)xmlSerializer.Deserialize(fs, typeof(T));
+                        obj.IsNew = false;
+                        // Temp saves are suppressed while loading; otherwise every loaded object would
+                        // be written back out as a recovery file.
+                        AddObject(obj, true, false, true);		// don't save temp object!
+                        fs.Close();
+                    }
                 }
             }
             else
@@ -354,9 +356,11 @@ namespace XmlDB
                     if (!File.Exists(filename))
                         return;
 
-                    FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-                    objects = (List<T>)xmlSerializer.Deserialize(fs);
-                    fs.Close();
+                    using (FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    {
+                        objects = (List<T>)xmlSerializer.Deserialize(fs);
+                        fs.Close();
+                    }
                 }
 
                 foreach (T obj in objects)
@@ -377,12 +381,14 @@ namespace XmlDB
 
 		public T LoadObjectFromFile(string filename)
 		{
-			FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-			T obj = (T)xmlSerializer.Deserialize(fs, typeof(T));
+			using (FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+			{
+				T obj = (T)xmlSerializer.Deserialize(fs, typeof(T));
 
-			ResolveReferences();
+				ResolveReferences();
 
-			return obj;
+				return obj;
+			}
 		}
 
 
@@ -473,9 +479,11 @@ namespace XmlDB
 			if (File.Exists(filename))
 				File.Copy(filename, filename + ".bak", true);
 
-			FileStream fs = File.Create(tempFilename);
-			xmlSerializer.Serialize(objects, fs);
-			fs.Close();
+			using (FileStream fs = File.Create(tempFilename))
+			{
+				xmlSerializer.Serialize(objects, fs);
+				fs.Close();
+			}
 
 			if (File.Exists(filename))
 				File.Delete(filename);
@@ -536,12 +544,13 @@ namespace XmlDB
 			string tempFilename = Path.Combine(tempPath, objectName + "-" + obj.ID.ToString() + ".xml");
 			// FileMode.Create truncates, so with isDeleted the file stays empty as the deletion
 			// marker.
-			FileStream fs = File.Open(tempFilename, FileMode.Create, FileAccess.Write);
+			using (FileStream fs = File.Open(tempFilename, FileMode.Create, FileAccess.Write))
+			{
+				if (!isDeleted)
+					xmlSerializer.Serialize(obj, fs);
 
-			if (!isDeleted)
-				xmlSerializer.Serialize(obj, fs);
-
-			fs.Close();
+				fs.Close();
+			}
 		}
 
 
@@ -577,9 +586,9 @@ namespace XmlDB
 
 				if (fi.Length == 0)
 				{
-					// The name is objectName-guid, and a Guid string itself contains dashes, so
-					// Split('-')[1] yields only its first group.
-					Guid id = new Guid(Path.GetFileNameWithoutExtension(filename).Split('-')[1]);
+					// The name is objectName-guid, and a Guid string itself contains dashes, so the
+					// Guid is all that follows the type name and its dash.
+					Guid id = new Guid(Path.GetFileNameWithoutExtension(filename).Substring(objectName.Length + 1));
 					var obj = GetObject(id);
 
 					if (obj != null)
@@ -589,9 +598,12 @@ namespace XmlDB
 				}
 				else
 				{
-					FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-					var obj = (T)xmlSerializer.Deserialize(fs, typeof(T));
-					fs.Close();
+					T obj;
+					using (FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+					{
+						obj = (T)xmlSerializer.Deserialize(fs, typeof(T));
+						fs.Close();
+					}
 
 					// If the ID is already loaded the temp copy replaces it; otherwise it is added
 					// as a new object.
@@ -617,6 +629,11 @@ namespace XmlDB
 
 		private void DeleteTempFiles()
 		{
+			// The tmp folder is made only by a load with temp saves on; without it there is nothing
+			// to delete.
+			if (!Directory.Exists(Path.Combine(DataLookup.DataDirectory, "tmp")))
+				return;
+
 			string[] filenames = Directory.GetFiles(Path.Combine(DataLookup.DataDirectory, "tmp"), objectName + "-*.xml");
 
 			foreach (string filename in filenames)

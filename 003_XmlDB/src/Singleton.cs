@@ -35,9 +35,11 @@ namespace XmlDB
                 // The backup is made on load, so .bak holds the last file that was read.
                 File.Copy(filename, filename + ".bak", true);
 
-                FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-                instance = (T)xmlSerializer.Deserialize(fs, typeof(T));
-                fs.Close();
+                using (FileStream fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    instance = (T)xmlSerializer.Deserialize(fs, typeof(T));
+                    fs.Close();
+                }
 
                 instance.PostLoad();
             }
@@ -52,9 +54,11 @@ namespace XmlDB
 
             // Writes straight over the file with no temp step, so a failed write can leave it
             // truncated; the .bak copy made just before holds the previous contents.
-            FileStream fs = File.Create(filename);
-            xmlSerializer.Serialize(instance, fs);
-            fs.Close();
+            using (FileStream fs = File.Create(filename))
+            {
+                xmlSerializer.Serialize(instance, fs);
+                fs.Close();
+            }
         }
 	}
 }

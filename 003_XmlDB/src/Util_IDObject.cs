@@ -53,10 +53,13 @@ namespace XmlDB
 			{
 				nameObj = obj;
 
+				// An empty or missing ID gives a null object, which has no name to list.
+				if (nameObj == null)
+					continue;
+
 				if (result != string.Empty)
 					result += separator;
 
-				// A missing ID gives a null object and this line throws NullReferenceException.
 				result += nameObj.Name;
 			}
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Xml;
 using Microsoft.Xna.Framework;
@@ -79,6 +81,73 @@ namespace Pinball.Tests
 
 			IDLookup<Marker>.Lookup.LoadXml(MarkerXml());
 			Assert.Null(IDLookup<Marker>.Lookup["Missing"]);
+		}
+
+		[Fact]
+		public void NameListLeavesOutEmptyAndMissingIDs()
+		{
+			IDLookup<Marker>.Lookup.LoadXml(MarkerXml());
+			List<Guid> ids = new List<Guid> { new Guid(FirstID), Guid.Empty, new Guid(SecondID), Guid.NewGuid() };
+			Assert.Equal("Scene, Other", IDNameObjectUtil<Marker>.GetNameList(ids, ", "));
+		}
+
+		/// <summary>
+		/// Runs a save-and-load case with DataLookup.DataDirectory set to a new folder.
+		/// </summary>
+		static void InDataDirectory(Action<string> test)
+		{
+			string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(dir);
+			DataLookup.DataDirectory = dir;
+			try
+			{
+				test(dir);
+			}
+			finally
+			{
+				DataLookup.SaveTempObjects = false;
+				IDLookup<Tile>.Lookup.SaveIndividually = false;
+				DataLookup.DataDirectory = string.Empty;
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
+		public void SavedFileLoadsBackAndADeletionKeptInTmpHoldsOnReload()
+		{
+			InDataDirectory(dir =>
+			{
+				IDLookup<Tile> lookup = IDLookup<Tile>.Lookup;
+				lookup.LoadXml(Xml("<ArrayOfPinball.Tests.Tile><Tile><ID>" + FirstID + "</ID></Tile></ArrayOfPinball.Tests.Tile>"));
+				lookup.SaveXml(true);
+				Assert.False(lookup.DataChanged);
+
+				DataLookup.SaveTempObjects = true;
+				lookup.LoadXml();
+				lookup.DeleteObject(lookup[new Guid(FirstID)]);
+				lookup.LoadXml();
+				Assert.Null(lookup[new Guid(FirstID)]);
+				Assert.Empty(lookup.GetObjects());
+			});
+		}
+
+		[Fact]
+		public void ObjectSavedToItsOwnFileLoadsBackAndTheFileIsReleased()
+		{
+			InDataDirectory(dir =>
+			{
+				IDLookup<Tile> lookup = IDLookup<Tile>.Lookup;
+				lookup.SaveIndividually = true;
+				Directory.CreateDirectory(Path.Combine(dir, "Tile"));
+				new Tile { Name = "A" }.Save();
+
+				lookup.LoadXml();
+				Assert.Equal("A", lookup.GetObjects()[0].Name);
+
+				string filename = Path.Combine(dir, "Tile", "A.xml");
+				Assert.Equal("A", lookup.LoadObjectFromFile(filename).Name);
+				File.Open(filename, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+			});
 		}
 	}
 }
