@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Reflection;
 using System.Xml.Serialization;
 
@@ -33,8 +34,8 @@ namespace XmlDB
 			else
 			{
 				// Needs a public parameterless constructor, even for value types where this
-				// instance is then replaced.
-				object clone = Activator.CreateInstance(type);
+				// instance is then replaced; an array is made with the source's length.
+				object clone = type.IsArray ? Array.CreateInstance(type.GetElementType(), ((Array)srcObject).Length) : Activator.CreateInstance(type);
 
 				// For value types, just do a simple copy
 				if (type.IsValueType)
@@ -44,11 +45,24 @@ namespace XmlDB
 				}
 				else
 				{
+					// The items of a list or an array are cloned one by one, in their order.
+					if (srcObject is IList)
+					{
+						for (int i = 0; i < ((IList)srcObject).Count; i++)
+						{
+							if (type.IsArray)
+								((IList)clone)[i] = DeepClone(((IList)srcObject)[i]);
+							else
+								((IList)clone).Add(DeepClone(((IList)srcObject)[i]));
+						}
+					}
+
 					PropertyInfo[] properties = type.GetProperties();
 
 					foreach (PropertyInfo property in properties)
 					{
-						if (property.CanRead && property.CanWrite)
+						// Indexers are left out; they cannot be read without an index.
+						if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
 						{
 							// First, check for ignore attributes
 							object[] customAttributes = property.GetCustomAttributes(typeof(XmlIgnoreAttribute), true);
@@ -78,9 +92,9 @@ namespace XmlDB
 
 					foreach (FieldInfo field in fields)
 					{
-						// Unlike TypeStructure, static fields are not skipped here, so they are
-						// set again on each clone.
-						if (field.IsPublic)
+						// As in TypeStructure, static and const fields are left out; they belong
+						// to the type, not to the object.
+						if (field.IsPublic && !field.IsStatic && !field.IsLiteral)
 						{
 							// First, check for ignore attributes
 							object[] customAttributes = field.GetCustomAttributes(typeof(XmlIgnoreAttribute), true);
