@@ -68,7 +68,7 @@ namespace XmlDB
 		}
 
 		/// <summary>
-		/// The force flag is not used by this method.
+		/// With force set, each lookup is saved even when its data has not changed.
 		/// </summary>
 		public static void SaveXml(bool force)
 		{
@@ -76,7 +76,7 @@ namespace XmlDB
 			{
 				if (!lookup.SaveIndividually)
 				{
-					lookup.SaveXml();
+					lookup.SaveXml(force);
 				}
 			}
 		}
