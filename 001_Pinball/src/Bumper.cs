@@ -40,13 +40,15 @@ namespace Pinball
         }
 
         public Bumper(CompositeModel model, float height)
-            : base(model, height, true)
+            : this()
         {
+            Init(model, height, true);
         }
 
         public Bumper(VectorModel model, float height)
-            : base(model, height, true)
+            : this()
         {
+            Init(model, height, true);
         }
 
         #region ICollidable Members

@@ -194,6 +194,9 @@ namespace Pinball
             bodies[8] = leftCalfBody;
             bodies[9] = rightCalfBody;
 
+            // The old skool sphere is made first, since SetPosition moves it in that mode.
+            sphereBody = new SphereBody(sphereRadius, this, isPlayer);
+
             // Position bodies in world space
             SetPosition(position);
 
@@ -223,7 +226,6 @@ namespace Pinball
 
             // Create old skool objects
 
-            sphereBody = new SphereBody(sphereRadius, this, isPlayer);
             // The mesh takes a diameter, hence twice the radius.
             sphereMesh = new SpherePrimitive(GameEngine.Engine.GraphicsDevice, sphereRadius * 2, 20);
             sphereTexture = GameEngine.Engine.SingleWhitePixelTexture;

@@ -75,9 +75,9 @@ namespace Pinball
 				mOptions.CellSpacing, mOptions.CellSpacing,
 				Vector3.Zero, out gridVerts, out indices);
 
-			for (int i = 0; i < mOptions.Width; ++i)
+			for (int i = 0; i < mOptions.Height; ++i)
 			{
-				for (int j = 0; j < mOptions.Height; ++j)
+				for (int j = 0; j < mOptions.Width; ++j)
 				{
 					int vertIndex = i * mOptions.Width + j;
 

@@ -27,6 +27,23 @@ namespace Pinball.Tests
 			}
 		}
 
+		[Fact]
+		public void WaterBuildsAGridWiderThanItIsTall()
+		{
+			PinballGame game = GameHarness.Start();
+			try
+			{
+				Water water = new Water(game);
+				water.Options = new WaterOptions { Width = 3, Height = 2, CellSpacing = 1, WaveMapAsset0 = "Textures/wave0", WaveMapAsset1 = "Textures/wave1" };
+				water.EffectAsset = "Shaders/Water";
+				water.Initialize();
+			}
+			finally
+			{
+				GameHarness.Stop(game);
+			}
+		}
+
 		static string[] TextScreenLines()
 		{
 			return Microsoft.Xna.Framework.TextScreen.LastFrame.ToArray();

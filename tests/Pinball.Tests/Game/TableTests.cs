@@ -182,6 +182,39 @@ namespace Pinball.Tests
 		}
 
 		[Fact]
+		public void BumperBuiltFromAModelUpdates()
+		{
+			PinballGame game = GameHarness.Start();
+			try
+			{
+				CompositeModel model = new CompositeModel();
+				model.Components.Add(new CircleModel(6, new SceneModelParameters()));
+				Bumper bumper = new Bumper(model, 0);
+				bumper.Update(16);
+			}
+			finally
+			{
+				GameHarness.Stop(game);
+			}
+		}
+
+		[Fact]
+		public void OldSkoolRagdollIsBuiltAtItsPosition()
+		{
+			PinballGame game = GameHarness.Start();
+			try
+			{
+				game.GameType = EGameType.OldSkool;
+				Ragdoll ball = new Ragdoll(new Vector2(50, -15), false);
+				Assert.Equal(new Vector2(50, -15), Position(ball));
+			}
+			finally
+			{
+				GameHarness.Stop(game);
+			}
+		}
+
+		[Fact]
 		public void AllDropTargetsDownLightMultiBallAndTheKickback()
 		{
 			PinballGame game = StartGame(EGameType.OldSkool);
