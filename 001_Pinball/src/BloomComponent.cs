@@ -76,8 +76,9 @@ namespace Pinball
 
         protected override void UnloadContent()
         {
-            // Only the textures are released here; effects and the sprite batch come from or are
-            // owned by the content pipeline.
+            // The sprite batch and the textures are released here; the effects are owned by the
+            // content pipeline.
+            spriteBatch.Dispose();
             resolveTarget.Dispose();
             renderTarget1.Dispose();
             renderTarget2.Dispose();

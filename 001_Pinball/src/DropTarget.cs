@@ -83,6 +83,7 @@ namespace Pinball
             SetCollisionGroup(1000);
             // Starting at zero lets it rise from the fully sunk position back up over dropTime.
             dropSeconds = 0f;
+            dropping = false;
             raising = true;
         }
 

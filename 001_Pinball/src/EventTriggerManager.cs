@@ -25,15 +25,17 @@ namespace Pinball
 
         public void AddEventTrigger(EventTrigger trigger)
         {
-            mutex.WaitOne();
-            toAdd.Add(trigger);
-            mutex.ReleaseMutex();
             // The trigger is reset even if it was already used, so re-adding restarts its delay
             // from zero.
             trigger.Reset();
             // With elapsed time just zeroed, this fires the action at once only when DelayMS is
-            // negative; the return value is ignored.
-            trigger.Update(0.0f);
+            // negative; a trigger that fired here is not queued, so it fires only once.
+            if (trigger.Update(0.0f))
+            {
+                mutex.WaitOne();
+                toAdd.Add(trigger);
+                mutex.ReleaseMutex();
+            }
         }
         public void RemoveEventTrigger(EventTrigger trigger)
         {

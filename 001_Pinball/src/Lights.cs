@@ -122,10 +122,10 @@ namespace Pinball
                 // level, and at msSoFar = LightMS it is the on level.
                 return MathUtil.Lerp(lightOffLevel, lightOnLevel, msSoFar / LightMS);
             }
-            // The setter is not the exact inverse of the getter when the off level is non-zero.
-            // With the defaults 0.1 and 1, setting 0.5 stores msSoFar = 300 * 0.55, which reads
-            // back as about 0.595.
-            set { msSoFar = LightMS * (lightOffLevel + (value * (lightOnLevel-lightOffLevel))); }
+            // The setter is the inverse of the getter, so a set alpha reads back unchanged. Below
+            // the off level msSoFar goes negative: with the defaults 0.1 and 1, setting 0 stores
+            // msSoFar = -300 / 9.
+            set { msSoFar = LightMS * (value - lightOffLevel) / (lightOnLevel - lightOffLevel); }
         }
 
         public float LightMS

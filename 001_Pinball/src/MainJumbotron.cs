@@ -568,6 +568,7 @@ namespace Pinball
                     break;
 
                 case EJumbotronMode.ExitConfirmation:
+                    userInterface.PopActiveInputElement();
                     PinballGame.Instance.InterpolationManager.AddInterpolator(new FloatValueInterpolator(exitConfirmation, "Alpha", 1f, 0f, TextTransitionMS));
                     break;
 

@@ -923,13 +923,12 @@ namespace Pinball
                         string path = Path.Combine(container.Path, "HiScores");
 
                         // FileMode.Create truncates any existing file before writing.
-                        StreamWriter writer = new StreamWriter(File.Open(path, FileMode.Create));
+                        using (StreamWriter writer = new StreamWriter(File.Open(path, FileMode.Create)))
+                        {
+                            SaveData sd = saveData;
 
-                        SaveData sd = saveData;
-
-                        sd.Write(writer);
-
-                        writer.Close();
+                            sd.Write(writer);
+                        }
                     }
                 }
                 catch
@@ -1026,17 +1025,16 @@ namespace Pinball
 
                                 if (File.Exists(path))
                                 {
-                                    StreamReader reader = new StreamReader(File.Open(path,FileMode.Open));
-
-                                    saveData = SaveData.ReadScores(reader);
+                                    using (StreamReader reader = new StreamReader(File.Open(path,FileMode.Open)))
+                                    {
+                                        saveData = SaveData.ReadScores(reader);
+                                    }
 
                                     // Trial mode keeps no high scores from disk.
                                     if (IsTrialMode)
                                     {
                                         saveData.Clear();
                                     }
-                                    
-                                    reader.Close();
                                 }
                                 else
                                 {

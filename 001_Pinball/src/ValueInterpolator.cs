@@ -66,6 +66,7 @@ namespace Pinball
         public void Reset()
         {
             msSoFar = 0;
+            inPong = false;
         }
 
         /// <summary>
