@@ -200,9 +200,10 @@ namespace Pinball
 
         public bool DeTrigger()
         {
-            // A light that is still partly bright counts as needing a dim even when it is no
-            // longer lit, so a fade-in that is cut short also fades back out.
-            if ((lit || pulsing) || msSoFar>0)
+            // A light that is still away from its off level counts as needing a dim even when it
+            // is no longer lit, so a fade-in that is cut short also fades back out, and a light
+            // the attract show set below its off level comes back up to it.
+            if ((lit || pulsing) || msSoFar!=0)
             {
                 dimming = true;
                 lighting = false;
