@@ -23,10 +23,9 @@ namespace XNAGameEngine
         #region size
         int size = 513;
         /// <summary>
-        /// The array is allocated once in the constructor at the size current then. Load and Save
-        /// loop over Size.
+        /// Setting Size allocates a new, zeroed array of that size. Load and Save loop over Size.
         /// </summary>
-        public int Size { get { return size; } set { size = value; } }
+        public int Size { get { return size; } set { size = value; data = new ushort[size, size]; } }
         #endregion
 
         #region Data
@@ -45,8 +44,14 @@ namespace XNAGameEngine
         {
             // FileMode.Open requires the file to exist already.
             FileStream s = new FileStream(filename, FileMode.Open);
-            Load(s);
-            s.Close();
+            try
+            {
+                Load(s);
+            }
+            finally
+            {
+                s.Close();
+            }
         }
 
         /// <summary>

@@ -42,7 +42,8 @@ namespace XNAGameEngine
 
 			// A line strip of n points has n - 1 segments; fewer than two points gives no segment
 			// to draw.
-			GameEngine.Engine.Graphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.LineStrip, 0, 0, numPoints, 0, numPoints - 1);
+			if (numPoints > 1)
+				GameEngine.Engine.Graphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.LineStrip, 0, 0, numPoints, 0, numPoints - 1);
 		}
 	}
 }

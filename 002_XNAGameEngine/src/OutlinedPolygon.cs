@@ -20,7 +20,7 @@ namespace XNAGameEngine
         }
 
         public OutlinedPolygon(VectorModel model, float baseHeight, I2DPositionable positionSource)
-            : this(model.GetVertexArray(), model.RenderParameters.HeightOffset + model.RenderParameters.Extrusion, Color.White, positionSource)
+            : this(model.GetVertexArray(), baseHeight + model.RenderParameters.HeightOffset + model.RenderParameters.Extrusion, Color.White, positionSource)
         {
         }
 

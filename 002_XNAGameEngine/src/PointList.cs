@@ -95,8 +95,6 @@ namespace XNAGameEngine
 
         public void AddVertex(Vector2 position)
         {
-            // In an open list PreviousVertex is never set here, so only the forward links are
-            // reliable.
             Vertex vertex = new Vertex(position);
             if (vertices.Count > 0)
             {
@@ -111,6 +109,7 @@ namespace XNAGameEngine
                 else
                 {
                     vertex.NextVertex = null;
+                    vertex.PreviousVertex = oldVertex;
                 }
             }
             vertices.Add(vertex);
@@ -126,12 +125,9 @@ namespace XNAGameEngine
             // the list and the links.
             int index = vertices.IndexOf(addAfter);
             vertex.NextVertex = addAfter.NextVertex;
-            if (isCircular)
-            {
-                vertex.PreviousVertex = addAfter;
-                if (vertex.NextVertex != null)
-                    vertex.NextVertex.PreviousVertex = vertex;
-            }
+            vertex.PreviousVertex = addAfter;
+            if (vertex.NextVertex != null)
+                vertex.NextVertex.PreviousVertex = vertex;
             addAfter.NextVertex = vertex;
 
             vertices.Insert(index + 1, vertex);

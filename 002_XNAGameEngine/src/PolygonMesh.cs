@@ -306,13 +306,19 @@ namespace XNAGameEngine
                     idxs[idx++] = i;
                     i += 4;
                 }
-                // After walls are added, numVertices counts every vertex, because Draw passes it
-                // as the vertex range.
-                numVertices = i;
             }
+            // numVertices now counts every vertex, bottom copies and walls included, because Draw
+            // passes it as the vertex range.
+            numVertices = i;
             // Every index slot allocated above is filled, so numLID / 3 is the exact triangle
             // count.
             numPrimitives = numLID / 3;
+            // A second Init (a pooled polygon reused) releases the buffers of the first.
+            if (vertexBuffer != null)
+            {
+                vertexBuffer.Dispose();
+                indexBuffer.Dispose();
+            }
             vertexBuffer = new VertexBuffer(graphicsDevice, verts.Length * VertexPositionNormalColoredTexture.SizeInBytes,
                 BufferUsage.WriteOnly);
             vertexBuffer.SetData(verts);

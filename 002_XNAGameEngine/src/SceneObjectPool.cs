@@ -44,6 +44,7 @@ namespace XNAGameEngine
             if (initObject && pooledObjects.Count > 0)
             {
                 obj = pooledObjects.Dequeue();
+                obj.Init();
             }
             else
             {

@@ -63,9 +63,9 @@ namespace XNAGameEngine
             }
             else
             {
-                // The new style goes one place after the first deeper style, not before it. For
-                // depths 1, 3, 5 and a new depth 2, the order becomes 1, 3, 2, 5.
-                this.drawingStyles.Insert(counter + 1, style);
+                // The new style goes just before the first deeper style. For depths 1, 3, 5 and a
+                // new depth 2, the order becomes 1, 2, 3, 5.
+                this.drawingStyles.Insert(counter, style);
             }
         }
 

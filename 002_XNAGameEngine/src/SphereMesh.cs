@@ -19,7 +19,7 @@ namespace XNAGameEngine
 		{
 			// Example: stacks = 2, slices = 4 gives 3 * 5 = 15 vertices.
 			numVertices = (stacks + 1) * (slices + 1);
-			numPrimitives = numVertices / 3;
+			numPrimitives = stacks * (slices + 1) * 2;
 
 			// Two triangles of three indices for each vertex in stacks rows; with 2 stacks and 4
 			// slices that is 60 indices.
@@ -104,8 +104,7 @@ namespace XNAGameEngine
 		{
 			graphicsDevice.Indices = indexBuffer;
 			graphicsDevice.Vertices[0].SetSource(vertexBuffer, 0, VertexPositionNormalColoredTexture.SizeInBytes);
-			// numPrimitives is numVertices / 3, not numIndices / 3; it sets how many triangles are
-			// drawn.
+			// numPrimitives is numIndices / 3: every triangle in the index buffer is drawn.
 			graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, numVertices, 0, numPrimitives);
 		}
 	}

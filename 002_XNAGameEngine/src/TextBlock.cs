@@ -73,6 +73,7 @@ namespace XNAGameEngine
         #region TextBlock
         public TextBlock()
         {
+            CalculateTextSize();
         }
         #endregion
 

@@ -84,7 +84,7 @@ namespace XNAGameEngine
                 if (vec.X > max)
                     max = vec.X;
             }
-            width = max;
+            width = max * fontScale;
         }
         #endregion
 
@@ -113,6 +113,7 @@ namespace XNAGameEngine
                 {
                     textLines.Add(temp);
                     temp = "";
+                    spaceLength = 0;
                 }
                 else
                 {
@@ -125,7 +126,7 @@ namespace XNAGameEngine
 
                     }
 
-                    if (vec.X > ContentLayout.Width && spaceLength != 0)
+                    if (vec.X * fontScale > ContentLayout.Width && spaceLength != 0)
                     {
                         textLines.Add(temp.Substring(0, spaceLength));
                         index = spaceIndex;

@@ -31,6 +31,19 @@ namespace Pinball.Tests
 		}
 
 		[Fact]
+		public void HeightMapWithAnotherSizeSavesAndLoadsWholeGrid()
+		{
+			HeightMap map = new HeightMap { Size = 520 };
+			MemoryStream stream = new MemoryStream();
+			map.Save(stream);
+			Assert.Equal(520 * 520 * 2, stream.Length);
+
+			stream.Position = 0;
+			new HeightMap { Size = 520 }.Load(stream);
+			Assert.Equal(stream.Length, stream.Position);
+		}
+
+		[Fact]
 		public void AngularDifferenceTakesTheShortWayRoundAcrossZero()
 		{
 			Assert.Equal(-0.183f, Util.AngularDifference(0.1f, 6.2f), 3);
