@@ -16,9 +16,11 @@ namespace XNAGameEngine
         }
 
         public Polygon(IEnumerable<Vector2> vertices)
-            :base(vertices)
+            :base()
         {
+            // Set before the vertices are added, so they are linked as a closed polygon.
             isCircular = true;
+            SetVertices(vertices);
         }
 
         /// <summary>

@@ -33,6 +33,13 @@ namespace Pinball.Tests
 		}
 
 		[Fact]
+		public void APolygonMadeFromPointsIsClosed()
+		{
+			Polygon square = new Polygon(Util.GenerateSquareVertices(2));
+			Assert.Equal(4, square.GetSmallerVersion(0.5f).Vertices.Count);
+		}
+
+		[Fact]
 		public void APooledPolygonHandedOutAgainIsBuiltFromItsCurrentSettings()
 		{
 			PinballGame game = GameHarness.Start();
