@@ -67,7 +67,7 @@ namespace XNAGameEngine
 
         /// <summary>
         /// srcVertices must be set before this runs; a null array throws. Each call creates a new
-        /// vertex buffer in place of the previous one.
+        /// vertex buffer in place of the previous one, which it releases.
         /// </summary>
         public void Init(GraphicsDevice graphicsDevice)
         {
@@ -95,6 +95,8 @@ namespace XNAGameEngine
             // Texture coordinates are filled in only after positions and colors are set.
             CalculateTextureCoordinates(vertices);
             
+            if (vertexBuffer != null)
+                vertexBuffer.Dispose();
             vertexBuffer = new VertexBuffer(graphicsDevice, vertices.Length * VertexPositionNormalColoredTexture.SizeInBytes, BufferUsage.WriteOnly);
             vertexBuffer.SetData(vertices);
         }
