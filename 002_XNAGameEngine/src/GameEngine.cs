@@ -109,7 +109,7 @@ namespace XNAGameEngine
 
 		public Texture2D SingleWhitePixelTexture { get { return singleWhitePixelTexture; } }
 
-		protected bool stopPhysics;
+		protected volatile bool stopPhysics;
 		protected bool physicsStarted;
 
 		public GameEngine(DisplayMode displayMode, bool fullscreen, bool enableMultiSampling) : this(displayMode.Width, displayMode.Height, fullscreen, enableMultiSampling) {		}
@@ -234,7 +234,8 @@ namespace XNAGameEngine
 
 		protected override void OnExiting(object sender, EventArgs args)
 		{
-			soundManager.StopAllSounds();
+			if (audioEnabled)
+				soundManager.StopAllSounds();
 			exiting = true;
 
 			if (physicsThread != null)
@@ -282,17 +283,17 @@ namespace XNAGameEngine
 			}
 		}
 		/// <summary>
-		/// The event is set before the stop flag so that a thread blocked in WaitOne wakes up. It
-		/// then finishes its loop, sees stopPhysics and exits, and Join returns. Must only be
-		/// called while a physics thread exists.
+		/// The stop flag is set before the event, so that a thread blocked in WaitOne wakes up,
+		/// finishes its loop, sees stopPhysics and exits, and Join returns. Must only be called
+		/// while a physics thread exists.
 		/// </summary>
 		protected void StopPhysics()
 		{
+			stopPhysics = true;
 			if (synchronizePhysics)
 			{
 				physicsEvent.Set();
 			}
-			stopPhysics = true;
 			physicsThread.Join();
 			physicsThread = null;
 			physicsWorld = null;
@@ -327,10 +328,10 @@ namespace XNAGameEngine
 				}
 
 				// Example: 150,000 ticks over 10,000 ticks per ms gives 15 ms. That is above
-				// minPhysicsFrameMS of 10, so the previous step's time is used instead.
+				// minPhysicsFrameMS of 10, so the step is 10 ms instead.
 				float elapsedMS = timer.Elapsed.Ticks / (float)TimeSpan.TicksPerMillisecond;
-				if (elapsedMS > minPhysicsFrameMS) // If the physics takes too long, reuse the previous frame's time
-					elapsedMS = physicsMSElapsed;
+				if (elapsedMS > minPhysicsFrameMS) // If the physics takes too long, step by the longest allowed time
+					elapsedMS = minPhysicsFrameMS;
 
 				timer.Reset(); timer.Start();
 				if (physicsStarted)
@@ -402,7 +403,8 @@ namespace XNAGameEngine
 		{
 			base.Update(gameTime);
 
-			audioEngine.Update();
+			if (audioEnabled)
+				audioEngine.Update();
 			
 			if (useGamerServices)
 			{
@@ -460,10 +462,10 @@ namespace XNAGameEngine
 
 			if (!threadPhysics)
 			{
-				// Same cap as on the physics thread. A frame longer than 10 ms reuses the last
-				// step's time, so a long hitch does not produce one large step.
-				if (elapsed > minPhysicsFrameMS) // If the physics takes too long, reuse the previous frame's time
-					elapsed = physicsMSElapsed;
+				// Same cap as on the physics thread. A frame longer than 10 ms is stepped as 10 ms,
+				// so a long hitch does not produce one large step.
+				if (elapsed > minPhysicsFrameMS) // If the physics takes too long, step by the longest allowed time
+					elapsed = minPhysicsFrameMS;
 				this.UpdatePhysics(elapsed);
 			}
 		}
@@ -504,7 +506,7 @@ namespace XNAGameEngine
 		/// <param name="gameTime">Provides a snapshot of timing values.</param>
 		protected override void Draw(GameTime gameTime)
 		{
-			graphicsFPS.RegisterFrame(gameTime.ElapsedGameTime.Milliseconds);
+			graphicsFPS.RegisterFrame((float)gameTime.ElapsedGameTime.TotalMilliseconds);
 
 			graphics.GraphicsDevice.Clear(backgroundColor);
 
