@@ -36,7 +36,9 @@ namespace XNAGameEngine
         {
 			this.avatarDescription = avatarDescription;
             // Each call replaces the renderer, so the new avatar loads again before it can be
-            // drawn.
+            // drawn; the old renderer is released first.
+            if (avatarRenderer != null)
+                avatarRenderer.Dispose();
             avatarRenderer = new AvatarRenderer(avatarDescription);
             // Light points along -Z.
             avatarRenderer.LightDirection = new Vector3(0.0f, 0.0f, -1.0f);

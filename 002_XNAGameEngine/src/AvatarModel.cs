@@ -155,16 +155,17 @@ namespace XNAGameEngine
 		{
 			animationIsIdle = false;
 
-			// Triggering the animation already playing leaves it running and does not restart it.
-			if (animation == avatarAnimation)
+			// Triggering the animation already playing leaves it running and does not restart it;
+			// once it has finished it starts again.
+			if (animation == avatarAnimation && animation.CurrentPosition < animation.Length)
 				return;
 
 			// The new animation starts from the beginning.
 			animation.CurrentPosition = TimeSpan.Zero;
 
-			// Without a current animation, or when immediate is set, it switches straight over
-			// instead of blending.
-			if (avatarAnimation == null || immediate)
+			// Without a current animation, when immediate is set, or when it is the current one,
+			// it switches straight over instead of blending.
+			if (avatarAnimation == null || immediate || animation == avatarAnimation)
 			{
 				avatarAnimation = animation;
 				this.loopPlay = loopPlay;

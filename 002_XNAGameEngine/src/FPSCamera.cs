@@ -213,9 +213,7 @@ namespace XNAGameEngine
             get
             {
                 Matrix cameraRotation = Matrix.CreateRotationX(updownRot) * Matrix.CreateRotationZ(leftrightRot);
-                // This starts from (0,1,0), the same vector the forward direction uses, not the
-                // (0,0,1) up used by the view matrix.
-                Vector3 cameraOriginalUpVector = new Vector3(0, 1, 0);
+                Vector3 cameraOriginalUpVector = new Vector3(0, 0, 1);
                 Vector3 cameraRotatedUpVector = Vector3.Transform(cameraOriginalUpVector, cameraRotation);
                 return cameraRotatedUpVector;
             }

@@ -158,13 +158,13 @@ namespace XNAGameEngine
                             // Fresh presses are reported at once, whatever the repeat state.
                             pressedButtons.Add(button);
                         }
-                        else if (repeatDelay > 0 && (repeating == false || !ButtonsAreTheSameForRepeatPurposes(button, repeatButton))) // Button was down on already start repeating it
+                        else if (repeatDelay > 0 && (repeating == false || (!ButtonsAreTheSameForRepeatPurposes(button, repeatButton) && currentState.IsButtonUp(repeatButton)))) // Button was down on already start repeating it
                         {
                             // Reset for repeating (if repeats are enabled)
                             repeatButton = button;
                             // Only one button repeats at a time. A held button that does not match
-                            // the current repeat button takes over, and the timer restarts at 0. A
-                            // RepeatDelay of 0 or less disables repeating.
+                            // the current repeat button takes over once that one is let go, and the
+                            // timer restarts at 0. A RepeatDelay of 0 or less disables repeating.
                             repeating = true;
                             repeatMS = 0;
                         }

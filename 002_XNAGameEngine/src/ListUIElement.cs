@@ -21,8 +21,8 @@ namespace XNAGameEngine
 
 		public override void HandleMouseLeftButtonPressed(MouseClickEventArgs e)
 		{
-			// The first child whose layout holds the point gets the click; overlapping children
-			// later in the list never get it.
+			// The first visible child whose layout holds the point gets the click; overlapping
+			// children later in the list never get it.
 			UIElement child = FindChildContainingPoint(e.Position);
 			
 			if(child != null && child.Visible)
@@ -52,7 +52,7 @@ namespace XNAGameEngine
 		protected UIElement FindChildContainingPoint(Vector2 point)
 		{
 			foreach (UIElement child in children)
-				if (child.Layout.ContainsPoint(point))
+				if (child.Visible && child.Layout.ContainsPoint(point))
 					return child;
 
 			return null;

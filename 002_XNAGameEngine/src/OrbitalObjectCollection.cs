@@ -74,9 +74,9 @@ namespace XNAGameEngine
                     float rad = radius - radiusBandLength / 4 + (float)(GameEngine.Engine.Random.NextDouble() * (radiusBandLength / 2));
                     obj.PhysicsBody.Position = orbiter.Position + new Vector2(rad * (float)Math.Sin(rotation), rad * (float)Math.Cos(rotation));
                     obj.PhysicsBody.ApplyTorque((-2f + (float)(GameEngine.Engine.Random.NextDouble() * 4d)) * 10f);
-                    // The direction is taken from the world origin, not from the orbiter, so the
-                    // speed only points tangentially when the orbiter sits at the origin.
-                    Vector2 forceNormal = new Vector2(obj.PhysicsBody.Position.X, obj.PhysicsBody.Position.Y);
+                    // The direction is taken from the orbiter, so the speed points tangentially
+                    // wherever the orbiter sits.
+                    Vector2 forceNormal = obj.PhysicsBody.Position - orbiter.Position;
                     forceNormal.Normalize();
                     // Treats the gravitational constant as 1, so the acceleration is mass divided
                     // by radius squared.

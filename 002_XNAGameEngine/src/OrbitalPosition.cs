@@ -46,7 +46,7 @@ namespace XNAGameEngine
         public void Update(float msElapsed)
         {
             // The velocity is in radians per second; msElapsed is divided by 1000 to give seconds.
-            currentRotation += Util.ToPositiveAngle(rotationalVelocity * msElapsed / 1000);
+            currentRotation = Util.ToPositiveAngle(currentRotation + rotationalVelocity * msElapsed / 1000);
 
             // Sine on X and cosine on Y put angle zero at positive Y.
             position.X = radius * (float)Math.Sin(currentRotation);

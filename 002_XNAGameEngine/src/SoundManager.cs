@@ -69,10 +69,10 @@ namespace XNAGameEngine
         {
 
             Cue cue = soundBank.GetCue(soundName);
-            // Only one tracked cue per name is allowed; starting a name that is still tracked
-            // throws on Add after the cue has already begun playing.
+            // Only one tracked cue per name is kept; starting a name that is still tracked, such
+            // as one whose cue has finished, tracks the new cue in its place.
             cue.Play();
-            activeSounds.Add(soundName, cue);
+            activeSounds[soundName] = cue;
 
             return cue;
         }
@@ -91,7 +91,7 @@ namespace XNAGameEngine
             // positioned.
             cue.Apply3D(audioListener, audioEmitter);
             cue.Play();
-            activeSounds.Add(soundName, cue);
+            activeSounds[soundName] = cue;
             return cue;
         }
 

@@ -42,8 +42,11 @@ namespace XNAGameEngine
 				activeInputUIElement = value;
 				// Clears the pending button events so a press meant for the old element does not
 				// reach the new one.
-				gamePadManager.PressedButtons.Clear();
-        		gamePadManager.ReleasedButtons.Clear();
+				if (gamePadManager != null)
+				{
+					gamePadManager.PressedButtons.Clear();
+					gamePadManager.ReleasedButtons.Clear();
+				}
 			}
 		}
 		

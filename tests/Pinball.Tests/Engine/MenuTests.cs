@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using XNAGameEngine;
 using Xunit;
@@ -44,9 +45,11 @@ namespace Pinball.Tests
 		{
 			GamePadManager pad = PadTests.NewPad();
 			UserInterface ui = new UserInterface(0, 0, 640, 480);
-			ui.GamePadManager = pad;
 			UIMenu main = Menu(3);
 			UIMenu sub = Menu(3);
+			// An element may be made active before the pad is assigned.
+			ui.ActiveInputUIElement = sub;
+			ui.GamePadManager = pad;
 
 			// A press pending when an element becomes active does not reach it.
 			PadTests.Frame(pad, Buttons.DPadDown);
@@ -65,6 +68,22 @@ namespace Pinball.Tests
 			PadTests.Frame(pad, Buttons.DPadDown);
 			ui.Update(16);
 			Assert.Equal((1, 1), (main.SelectedIndex, sub.SelectedIndex));
+		}
+
+		[Fact]
+		public void AClickGoesToTheVisibleChildUnderItNotToAHiddenOneAbove()
+		{
+			ListUIElement list = new ListUIElement();
+			UIElement hidden = new UIElement();
+			hidden.Visible = false;
+			UIMenu shown = Menu(1);
+			list.Children.Add(hidden);
+			list.Children.Add(shown);
+			foreach (UIElement child in list.Children)
+				child.SetLayout(new UILayout(Vector2.Zero, 100, 50));
+			MouseClickEventArgs click = new MouseClickEventArgs(new Vector2(10, 10));
+			list.HandleMouseLeftButtonPressed(click);
+			Assert.True(click.Handled);
 		}
 
 		[Fact]
