@@ -4,6 +4,7 @@ using Box2D.XNA;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using XNAGameEngine;
 using Xunit;
 
@@ -105,6 +106,44 @@ namespace Pinball.Tests
 			model.Update(16);
 			model.Update(1000);
 			Assert.Equal(TimeSpan.FromSeconds(1), wave.CurrentPosition);
+		}
+
+		/// <summary>
+		/// Hands out small square bodies, as a table's pool would.
+		/// </summary>
+		class BodyPool : SceneObjectPool<DrawablePolygonBody>
+		{
+			protected override DrawablePolygonBody CreateObject()
+			{
+				return new DrawablePolygonBody(Util.GenerateRectangleVertices(2, 2), 0, Color.White, true, false);
+			}
+		}
+
+		[Fact]
+		public void BodiesSetInOrbitMoveAcrossTheLineToTheBodyTheyCircle()
+		{
+			LoopEngine engine = new LoopEngine(false, true);
+			engine.Tick(GameHarness.Frame);
+			DrawablePolygonBody sun = new DrawablePolygonBody(Util.GenerateRectangleVertices(20, 20), 0, Color.White, true, false);
+			sun.Position = new Vector2(500, 300);
+			engine.Scene.NamedObjects.Add("Sun", sun);
+			OrbitalObjectCollection<DrawablePolygonBody, VectorModelInitializer> orbits = new OrbitalObjectCollection<DrawablePolygonBody, VectorModelInitializer>();
+			orbits.ObjectPool = new BodyPool();
+			orbits.OrbitBodyName = "Sun";
+			orbits.NumBands = 3;
+			orbits.ObjectsPerBand = 1;
+			orbits.Init(true);
+			Vector2[] start = orbits.Objects.ConvertAll(o => ((DrawablePolygonBody)o).Position).ToArray();
+			engine.Tick(GameHarness.Frame);
+			for (int i = 0; i < start.Length; i++)
+			{
+				Vector2 outward = start[i] - sun.Position;
+				Vector2 moved = ((DrawablePolygonBody)orbits.Objects[i]).Position - start[i];
+				outward.Normalize();
+				moved.Normalize();
+				Assert.Equal(0, Vector2.Dot(outward, moved), 0.05);
+			}
+			Stop(engine);
 		}
 
 		[Fact]
