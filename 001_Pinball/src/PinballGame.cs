@@ -874,7 +874,7 @@ namespace Pinball
 
             physicsWorld.Gravity = new Vector2(0, -40);
 
-            // Sets a lower bound on the time between physics steps.
+            // Sets the longest physics step; a longer time between steps is stepped as 5 ms.
             minPhysicsFrameMS = 5;
         }
 
