@@ -201,7 +201,8 @@ namespace Pinball.Tests
 		[Fact]
 		public void OldSkoolRagdollIsBuiltAtItsPosition()
 		{
-			PinballGame game = GameHarness.Start();
+			// Old Skool is open only in the full version.
+			PinballGame game = GameHarness.Start(trial: false);
 			try
 			{
 				game.GameType = EGameType.OldSkool;
