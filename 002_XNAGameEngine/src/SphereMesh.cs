@@ -19,11 +19,11 @@ namespace XNAGameEngine
 		{
 			// Example: stacks = 2, slices = 4 gives 3 * 5 = 15 vertices.
 			numVertices = (stacks + 1) * (slices + 1);
-			numPrimitives = stacks * (slices + 1) * 2;
 
 			// Two triangles of three indices for each vertex in stacks rows; with 2 stacks and 4
 			// slices that is 60 indices.
 			int numIndices = 3 * stacks * (slices + 1) * 2;
+			numPrimitives = numIndices / 3;
 
 			int[] indices = new int[numIndices];
 
