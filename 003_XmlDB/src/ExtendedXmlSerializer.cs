@@ -176,7 +176,6 @@ namespace XmlDB
 
 		private void SerializeProperties(object obj, TypeStructure typeStructure, XmlTextWriter xmlWriter)
 		{
-			Type type = obj.GetType();
 			object curObject;
 			Type curObjectType;
 
