@@ -34,10 +34,10 @@ namespace XmlDB
 		/// <summary>
 		/// The ID list is stored as given and not copied.
 		/// </summary>
-		public ObjectReferenceList(object referencingObject, IPropertyOrFieldStructure propertyInfo, List<Guid> objectIDs)
+		public ObjectReferenceList(object referencingObject, IPropertyOrFieldStructure propertyStructure, List<Guid> objectIDs)
 		{
 			this.referencingObject = referencingObject;
-			this.propertyStructure = propertyInfo;
+			this.propertyStructure = propertyStructure;
 			this.objectIDs = objectIDs;
 		}
 	}
