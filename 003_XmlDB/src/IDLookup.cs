@@ -418,7 +418,7 @@ namespace XmlDB
 
 					// Arrays cannot grow, so one is sized to the ID count and filled by index;
 					// lists are built with Add.
-					objList = (System.Collections.IList)Array.CreateInstance(or.PropertyStructure.Type.GetElementType(), (int)or.ObjectIDs.Count);
+					objList = Array.CreateInstance(or.PropertyStructure.Type.GetElementType(), or.ObjectIDs.Count);
 
 					int i = 0;
 					foreach (Guid id in or.ObjectIDs)
