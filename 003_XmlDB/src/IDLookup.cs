@@ -255,7 +255,7 @@ namespace XmlDB
 
 			// Deleting writes an empty temp file as a tombstone; LoadTempObjects reads a
 			// zero-length file as a deletion.
-			if (!saveIndividually && saveTempObject != false)
+			if (!saveIndividually && saveTempObject)
 				SaveTempObject(obj, true);
 			else
 				DeleteTempObject(obj);
@@ -323,7 +323,7 @@ namespace XmlDB
             objectsByID.Clear();
             objectsByName.Clear();
 
-            if (xmlDoc == null && saveIndividually == true)
+            if (xmlDoc == null && saveIndividually)
             {
                 string dir = Path.Combine(DataLookup.DataDirectory, objectName);
                 string[] filenames = Directory.GetFiles(dir, "*.xml");
