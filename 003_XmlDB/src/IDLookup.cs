@@ -394,34 +394,34 @@ namespace XmlDB
 
 		public void ResolveReferences()
 		{
-			Dictionary<IDObject, bool> references = new Dictionary<IDObject, bool>();
+			Dictionary<IDObject, bool> referencingObjects = new Dictionary<IDObject, bool>();
 
 			// loop through each of the references that doesn't require dynamically growing an array
-			foreach (ObjectReference or in xmlSerializer.ObjectReferences)
+			foreach (ObjectReference reference in xmlSerializer.ObjectReferences)
 			{
 				// Loaded references hold only IDs; each one is swapped for the live instance from
 				// that type's lookup, and an unknown ID gives null.
-				or.PropertyStructure.SetValue(or.ReferencingObject, DataLookup.GetLookup(or.PropertyStructure.Type).GetIDObject(or.ObjectID));
+				reference.PropertyStructure.SetValue(reference.ReferencingObject, DataLookup.GetLookup(reference.PropertyStructure.Type).GetIDObject(reference.ObjectID));
 
-				if ((or.ReferencingObject as IDObject) != null && !references.ContainsKey(or.ReferencingObject as IDObject))
-					references.Add(or.ReferencingObject as IDObject, true);
+				if ((reference.ReferencingObject as IDObject) != null && !referencingObjects.ContainsKey(reference.ReferencingObject as IDObject))
+					referencingObjects.Add(reference.ReferencingObject as IDObject, true);
 			}
 
 			// loop through the references that do require dynamically growing an array
 			System.Collections.IList objList;
 
-			foreach (ObjectReferenceList or in xmlSerializer.ObjectReferenceLists)
+			foreach (ObjectReferenceList referenceList in xmlSerializer.ObjectReferenceLists)
 			{
-				if (or.PropertyStructure.Type.IsArray)
+				if (referenceList.PropertyStructure.Type.IsArray)
 				{
-					var lookup = DataLookup.GetLookup(or.PropertyStructure.Type.GetElementType());
+					var lookup = DataLookup.GetLookup(referenceList.PropertyStructure.Type.GetElementType());
 
 					// Arrays cannot grow, so one is sized to the ID count and filled by index;
 					// lists are built with Add.
-					objList = Array.CreateInstance(or.PropertyStructure.Type.GetElementType(), or.ObjectIDs.Count);
+					objList = Array.CreateInstance(referenceList.PropertyStructure.Type.GetElementType(), referenceList.ObjectIDs.Count);
 
 					int i = 0;
-					foreach (Guid id in or.ObjectIDs)
+					foreach (Guid id in referenceList.ObjectIDs)
 					{
 						objList[i] = lookup.GetIDObject(id);
 						i++;
@@ -429,21 +429,21 @@ namespace XmlDB
 				}
 				else
 				{
-					var lookup = DataLookup.GetLookup(or.PropertyStructure.Type.GetGenericArguments()[0]);
-					objList = (System.Collections.IList)Activator.CreateInstance(or.PropertyStructure.Type);
+					var lookup = DataLookup.GetLookup(referenceList.PropertyStructure.Type.GetGenericArguments()[0]);
+					objList = (System.Collections.IList)Activator.CreateInstance(referenceList.PropertyStructure.Type);
 
-					foreach (Guid id in or.ObjectIDs)
+					foreach (Guid id in referenceList.ObjectIDs)
 						objList.Add(lookup.GetIDObject(id));
 				}
 
-				or.PropertyStructure.SetValue(or.ReferencingObject, objList);
+				referenceList.PropertyStructure.SetValue(referenceList.ReferencingObject, objList);
 
-				if ((or.ReferencingObject as IDObject) != null && !references.ContainsKey(or.ReferencingObject as IDObject))
-					references.Add(or.ReferencingObject as IDObject, true);
+				if ((referenceList.ReferencingObject as IDObject) != null && !referencingObjects.ContainsKey(referenceList.ReferencingObject as IDObject))
+					referencingObjects.Add(referenceList.ReferencingObject as IDObject, true);
 			}
 
 			// "flush" any tagged objects
-			foreach (IDObject obj in references.Keys)
+			foreach (IDObject obj in referencingObjects.Keys)
 				obj.PostResolveReferences();
 
 			// Cleared so the next resolve does not apply these references again.
