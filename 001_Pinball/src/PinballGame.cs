@@ -925,9 +925,7 @@ namespace Pinball
                         // FileMode.Create truncates any existing file before writing.
                         using (StreamWriter writer = new StreamWriter(File.Open(path, FileMode.Create)))
                         {
-                            SaveData sd = saveData;
-
-                            sd.Write(writer);
+                            saveData.Write(writer);
                         }
                     }
                 }
