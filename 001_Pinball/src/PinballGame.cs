@@ -1126,7 +1126,7 @@ namespace Pinball
 
                 if (!otherRagdoll.Drained)
                 {
-                    if (player.Body.Drained || player.Body.BodyBody.PhysicsBody.Position.X > 45 || 
+                    if (player.Body.Drained || player.Body.BodyBody.PhysicsBody.Position.X > TableGutterStartX || 
                         (otherRagdoll.BodyBody.PhysicsBody.Position.Y < trackedPosition.Y && otherRagdoll.BodyBody.PhysicsBody.Position.X < TableGutterStartX))
                     {
                         trackedPosition.Y = otherRagdoll.BodyBody.PhysicsBody.Position.Y;
