@@ -224,7 +224,7 @@ namespace Pinball
         /// <summary>
         /// Cooldown in milliseconds after a table bump; no new bump is accepted until it reaches 0.
         /// </summary>
-        float lastBumpMS = 0;
+        float bumpCooldownMS = 0;
 
         InstructionText instructionText;
 
@@ -1188,12 +1188,12 @@ namespace Pinball
 
                 // One bump per 500 ms at most; while the cooldown is running the shoulder buttons
                 // do nothing.
-                if (lastBumpMS > 0)
+                if (bumpCooldownMS > 0)
                 {
-                    lastBumpMS -= msElapsed;
-                    if (lastBumpMS < 0)
+                    bumpCooldownMS -= msElapsed;
+                    if (bumpCooldownMS < 0)
                     {
-                        lastBumpMS = 0;
+                        bumpCooldownMS = 0;
                     }
                 }
                 else
@@ -1219,7 +1219,7 @@ namespace Pinball
                             }
                         });
 
-                        lastBumpMS = 500;
+                        bumpCooldownMS = 500;
                     }
                     else if (player.GamePadManager.PressedButtons.Contains(Buttons.RightShoulder))
                     {
@@ -1240,7 +1240,7 @@ namespace Pinball
                             }
                         });
 
-                        lastBumpMS = 500;
+                        bumpCooldownMS = 500;
                     }
                 }
 
