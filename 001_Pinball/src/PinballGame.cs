@@ -1683,8 +1683,8 @@ namespace Pinball
                 ragdoll.Drained = true;
                 // Returns are spaced at least 2.5 s apart. A drain 1 s after the last one is
                 // delayed 2500 - 1000 = 1500 ms.
-                float timeSinceCheck = (float)(CurrentGameTime.TotalGameTime - lastRelease).TotalSeconds;
-                if (timeSinceCheck > 2.5f)
+                float secondsSinceRelease = (float)(CurrentGameTime.TotalGameTime - lastRelease).TotalSeconds;
+                if (secondsSinceRelease > 2.5f)
                 {
                     this.lastRelease = CurrentGameTime.TotalGameTime;
                     physicsDispatcher.Dispatch(()=>
@@ -1715,7 +1715,7 @@ namespace Pinball
                 }
                 else
                 {
-                    triggerManager.AddEventTrigger(new EventTrigger(2500 - timeSinceCheck * 1000, () =>
+                    triggerManager.AddEventTrigger(new EventTrigger(2500 - secondsSinceRelease * 1000, () =>
                         {
                             this.lastRelease = CurrentGameTime.TotalGameTime;
                             physicsDispatcher.Dispatch(()=>
