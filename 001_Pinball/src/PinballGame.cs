@@ -1821,7 +1821,7 @@ namespace Pinball
         /// </summary>
         private void DoFireworks()
         {
-            for (int wavePass = 0; wavePass < 20; wavePass++)
+            for (int burst = 0; burst < 20; burst++)
             {
                 Vector3 position;
 
