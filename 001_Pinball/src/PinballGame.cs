@@ -224,7 +224,7 @@ namespace Pinball
         /// <summary>
         /// Cooldown in milliseconds after a table bump; no new bump is accepted until it reaches 0.
         /// </summary>
-        float lastBumpMS = 0;
+        float bumpCooldownMS = 0;
 
         InstructionText instructionText;
 
@@ -925,9 +925,7 @@ namespace Pinball
                         // FileMode.Create truncates any existing file before writing.
                         using (StreamWriter writer = new StreamWriter(File.Open(path, FileMode.Create)))
                         {
-                            SaveData sd = saveData;
-
-                            sd.Write(writer);
+                            saveData.Write(writer);
                         }
                     }
                 }
@@ -1128,7 +1126,7 @@ namespace Pinball
 
                 if (!otherRagdoll.Drained)
                 {
-                    if (player.Body.Drained || player.Body.BodyBody.PhysicsBody.Position.X > 45 || 
+                    if (player.Body.Drained || player.Body.BodyBody.PhysicsBody.Position.X > TableGutterStartX || 
                         (otherRagdoll.BodyBody.PhysicsBody.Position.Y < trackedPosition.Y && otherRagdoll.BodyBody.PhysicsBody.Position.X < TableGutterStartX))
                     {
                         trackedPosition.Y = otherRagdoll.BodyBody.PhysicsBody.Position.Y;
@@ -1190,12 +1188,12 @@ namespace Pinball
 
                 // One bump per 500 ms at most; while the cooldown is running the shoulder buttons
                 // do nothing.
-                if (lastBumpMS > 0)
+                if (bumpCooldownMS > 0)
                 {
-                    lastBumpMS -= msElapsed;
-                    if (lastBumpMS < 0)
+                    bumpCooldownMS -= msElapsed;
+                    if (bumpCooldownMS < 0)
                     {
-                        lastBumpMS = 0;
+                        bumpCooldownMS = 0;
                     }
                 }
                 else
@@ -1221,7 +1219,7 @@ namespace Pinball
                             }
                         });
 
-                        lastBumpMS = 500;
+                        bumpCooldownMS = 500;
                     }
                     else if (player.GamePadManager.PressedButtons.Contains(Buttons.RightShoulder))
                     {
@@ -1242,7 +1240,7 @@ namespace Pinball
                             }
                         });
 
-                        lastBumpMS = 500;
+                        bumpCooldownMS = 500;
                     }
                 }
 
@@ -1685,8 +1683,8 @@ namespace Pinball
                 ragdoll.Drained = true;
                 // Returns are spaced at least 2.5 s apart. A drain 1 s after the last one is
                 // delayed 2500 - 1000 = 1500 ms.
-                float timeSinceCheck = (float)(CurrentGameTime.TotalGameTime - lastRelease).TotalSeconds;
-                if (timeSinceCheck > 2.5f)
+                float secondsSinceRelease = (float)(CurrentGameTime.TotalGameTime - lastRelease).TotalSeconds;
+                if (secondsSinceRelease > 2.5f)
                 {
                     this.lastRelease = CurrentGameTime.TotalGameTime;
                     physicsDispatcher.Dispatch(()=>
@@ -1717,7 +1715,7 @@ namespace Pinball
                 }
                 else
                 {
-                    triggerManager.AddEventTrigger(new EventTrigger(2500 - timeSinceCheck * 1000, () =>
+                    triggerManager.AddEventTrigger(new EventTrigger(2500 - secondsSinceRelease * 1000, () =>
                         {
                             this.lastRelease = CurrentGameTime.TotalGameTime;
                             physicsDispatcher.Dispatch(()=>
@@ -1823,7 +1821,7 @@ namespace Pinball
         /// </summary>
         private void DoFireworks()
         {
-            for (int wavePass = 0; wavePass < 20; wavePass++)
+            for (int burst = 0; burst < 20; burst++)
             {
                 Vector3 position;
 
