@@ -97,7 +97,7 @@ namespace Pinball
             {
                 msSoFar += msElapsed;
                 // The final value is written exactly at the end so an overshoot never leaves the
-                // property between steps. Line 675 then writes it again with a clamped or reset
+                // property between steps. The SetValue below then writes it again with a clamped or reset
                 // fraction.
                 if (msSoFar > durationMS)
                 {
