@@ -18,8 +18,7 @@ namespace Pinball
     /// </summary>
     public class Popup : UIElementWrapper
     {
-        protected UIElement content
-			;
+        protected UIElement content;
         private Action<Buttons> onExit;
         public UIElement Content { get { return content; } }
         
