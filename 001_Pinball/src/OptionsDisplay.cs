@@ -54,28 +54,28 @@ namespace Pinball
             Children.Add(optionsMenu);
 
 
-            ButtonBar debugButtons = new ButtonBar();
+            ButtonBar buttonBar = new ButtonBar();
 
             // The Change hint names only DPadLeft, but the OptionsMenu base handling decides which
             // buttons actually change a value.
-            debugButtons.AddButton(Microsoft.Xna.Framework.Input.Buttons.DPadLeft, new TextBlock()
+            buttonBar.AddButton(Microsoft.Xna.Framework.Input.Buttons.DPadLeft, new TextBlock()
             {
                 Text = " Change  ",
                 Font = MainJumbotron.Font,
                 TextHeight = 23.142857f,
             });
 
-            debugButtons.AddButton(Microsoft.Xna.Framework.Input.Buttons.B, new TextBlock()
+            buttonBar.AddButton(Microsoft.Xna.Framework.Input.Buttons.B, new TextBlock()
             {
                 Text = " Exit Options",
                 Font = MainJumbotron.Font,
                 TextHeight = 23.142857f,
             });
 
-            debugButtons.VerticalPadding = 10.0f;
-            debugButtons.HorizontalAlignment = EHorizontalAlignment.Center;
+            buttonBar.VerticalPadding = 10.0f;
+            buttonBar.HorizontalAlignment = EHorizontalAlignment.Center;
 
-            Children.Add(debugButtons);
+            Children.Add(buttonBar);
         }
 
         public override void HandleGamePadInput(GamePadManager gamePadManager)
