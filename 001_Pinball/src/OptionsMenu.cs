@@ -139,8 +139,8 @@ namespace Pinball
         }
     }
     /// <summary>
-    /// Binds a bool property. It shows text1 for false and text2 for true, after the optional
-    /// inversion; with invert set, a true property shows text1.
+    /// Binds a bool property. It shows falseText for false and trueText for true, after the
+    /// optional inversion; with invert set, a true property shows falseText.
     /// </summary>
     public class BooleanOptionsMenuItem : OptionsMenuItem
     {
@@ -151,15 +151,15 @@ namespace Pinball
         TextBlock nameTextBlock;
         TextBlock valueTextBlock;
 
-        string text1;
-        string text2;
+        string falseText;
+        string trueText;
 
-        public BooleanOptionsMenuItem(string name, object srcObject, string property, string text1, string text2, bool invert)
+        public BooleanOptionsMenuItem(string name, object srcObject, string property, string falseText, string trueText, bool invert)
         {
             this.srcObject = srcObject;
             this.property = property;
-            this.text1 = text1;
-            this.text2 = text2;
+            this.falseText = falseText;
+            this.trueText = trueText;
             this.invert = invert;
 
             nameTextBlock = new TextBlock(name);
@@ -170,7 +170,7 @@ namespace Pinball
             Children.Add(nameTextBlock);
 
             // This text is replaced by UpdateBinding at the end of the constructor.
-            valueTextBlock = new TextBlock(text1);
+            valueTextBlock = new TextBlock(falseText);
             valueTextBlock.HorizontalPadding = 10.0f;
             valueTextBlock.VerticalAlignment = EVerticalAlignment.Bottom;
             valueTextBlock.Font = OptionsMenuItem.Font;
@@ -203,11 +203,11 @@ namespace Pinball
 
             if (value)
             {
-                valueTextBlock.Text = text2;
+                valueTextBlock.Text = trueText;
             }
             else
             {
-                valueTextBlock.Text = text1;
+                valueTextBlock.Text = falseText;
             }
         }
 
