@@ -681,9 +681,7 @@ namespace Pinball
 
             def.collideConnected = false;
 
-            RevoluteJoint joint = (RevoluteJoint)GameEngine.Engine.PhysicsWorld.CreateJoint(def);
-
-            return joint;
+            return (RevoluteJoint)GameEngine.Engine.PhysicsWorld.CreateJoint(def);
         }
 
         public void ResetAvatar()
