@@ -638,12 +638,12 @@ namespace Pinball
             boneTransformations[8] = Matrix.CreateRotationZ(-leftKneeJoint.GetJointAngle());
 
             // Render the avatar using the position of the torso physics body.
-            var avatarRenderer = Matrix.CreateScale(avatarScale * masterScale) *
-                                 Matrix.CreateRotationY(MathHelper.ToRadians(180)) * 
-                                 Matrix.CreateTranslation(new Vector3(bodyBody.PhysicsBody.GetWorldCenter() +
-                                    new Vector2(0, -avatar.AvatarDescription.Height * avatarScale / 2),
-                                    height));
-            avatar.Draw(ref viewMatrix, ref projectionMatrix, ref avatarRenderer, boneTransformations, expression);
+            var avatarWorldMatrix = Matrix.CreateScale(avatarScale * masterScale) *
+                                    Matrix.CreateRotationY(MathHelper.ToRadians(180)) * 
+                                    Matrix.CreateTranslation(new Vector3(bodyBody.PhysicsBody.GetWorldCenter() +
+                                       new Vector2(0, -avatar.AvatarDescription.Height * avatarScale / 2),
+                                       height));
+            avatar.Draw(ref viewMatrix, ref projectionMatrix, ref avatarWorldMatrix, boneTransformations, expression);
         }
 
         /// <summary>
