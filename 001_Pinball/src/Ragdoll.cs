@@ -663,7 +663,7 @@ namespace Pinball
         /// </summary>
         /// <param name="bodyA">The first body.</param>
         /// <param name="localAnchorA">The local position on the first body.</param>
-        /// <param name="bodyB">The secont body.</param>
+        /// <param name="bodyB">The second body.</param>
         /// <param name="localAnchorB">The local position on the second body.</param>
         private RevoluteJoint CreateJoint(Body bodyA, Vector2 localAnchorA, Body bodyB, Vector2 localAnchorB)
         {
