@@ -88,7 +88,7 @@ namespace Pinball
             // still push it open.
             jointDef.maxMotorTorque = 1000f;
 
-            RevoluteJoint joint = (RevoluteJoint)GameEngine.Engine.PhysicsWorld.CreateJoint(jointDef);
+            GameEngine.Engine.PhysicsWorld.CreateJoint(jointDef);
         }
     }
 
