@@ -116,17 +116,17 @@ namespace Pinball
         public static SaveData ReadScores(StreamReader reader)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(SaveData));
-            SaveData tmp = null;
+            SaveData saveData = null;
             try
             {
-                tmp = (SaveData)serializer.Deserialize(reader);
-                tmp.DataWasLoaded = true;
+                saveData = (SaveData)serializer.Deserialize(reader);
+                saveData.DataWasLoaded = true;
             }
             catch
             {
-                tmp = new SaveData();
+                saveData = new SaveData();
             }
-            return tmp;
+            return saveData;
         }
 
         public void Write(StreamWriter writer)
