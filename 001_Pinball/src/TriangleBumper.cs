@@ -229,7 +229,7 @@ namespace Pinball
             if (PinballGame.Instance.PowerEnabled && otherBody is IRagdollBody)
             {
                 collisionImpulse += impulse.normalImpulses[0];
-                collisionBody = ((IRagdollBody)otherBody).Ragdoll; ;
+                collisionBody = ((IRagdollBody)otherBody).Ragdoll;
             }
         }
 
