@@ -76,7 +76,7 @@ namespace Pinball
                         IsCollisionEnabled = true
                     });
 
-            model.Components.Add(new CircleModel(1, circles[0],
+            model.Components.Add(new CircleModel(supportR, circles[0],
                                                 new SceneModelParameters()
                                                 {
                                                     Color = new Color(Util.GetScaledColor(Color.Yellow, 0.7f), 0.8f),
@@ -84,7 +84,7 @@ namespace Pinball
                                                     Extrusion = 4,
                                                     IsCollisionEnabled = false
                                                 }));
-            model.Components.Add(new CircleModel(1, circles[1],
+            model.Components.Add(new CircleModel(supportR, circles[1],
                                                 new SceneModelParameters()
                                                 {
                                                     Color = new Color(Util.GetScaledColor(Color.Yellow, 0.7f), 0.8f),
@@ -92,7 +92,7 @@ namespace Pinball
                                                     Extrusion = 4,
                                                     IsCollisionEnabled = false
                                                 }));
-            model.Components.Add(new CircleModel(1, circles[2],
+            model.Components.Add(new CircleModel(supportR, circles[2],
                                                 new SceneModelParameters()
                                                 {
                                                     Color = new Color(Util.GetScaledColor(Color.Yellow, 0.7f), 0.8f),
@@ -126,7 +126,7 @@ namespace Pinball
                         Extrusion = 0.5f,
                         IsCollisionEnabled = true
                     });
-            reversedModel.Components.Add(new CircleModel(1, rCircles[0],
+            reversedModel.Components.Add(new CircleModel(supportR, rCircles[0],
                                                 new SceneModelParameters()
                                                 {
                                                     Color = new Color(Util.GetScaledColor(Color.Yellow, 0.7f), 0.8f),
@@ -134,7 +134,7 @@ namespace Pinball
                                                     Extrusion = 4,
                                                     IsCollisionEnabled = false
                                                 }));
-            reversedModel.Components.Add(new CircleModel(1, rCircles[1],
+            reversedModel.Components.Add(new CircleModel(supportR, rCircles[1],
                                                 new SceneModelParameters()
                                                 {
                                                     Color = new Color(Util.GetScaledColor(Color.Yellow, 0.7f), 0.8f),
@@ -142,7 +142,7 @@ namespace Pinball
                                                     Extrusion = 4,
                                                     IsCollisionEnabled = false
                                                 }));
-            reversedModel.Components.Add(new CircleModel(1, rCircles[2],
+            reversedModel.Components.Add(new CircleModel(supportR, rCircles[2],
                                                 new SceneModelParameters()
                                                 {
                                                     Color = new Color(Util.GetScaledColor(Color.Yellow, 0.7f), 0.8f),
