@@ -182,28 +182,28 @@ namespace Pinball
 
             // Insetting 10% from each end keeps the sensor off the rounded corners, so glancing
             // hits there don't kick.
-            float n = 0.1f;
+            float inset = 0.1f;
             sensor = new BumperSensor(new Vector2[] {
-                Vector2.Lerp(right, left, n),
-                Vector2.Lerp(left,right,n),
-                Vector2.Lerp(tl, tr, n),
-                Vector2.Lerp(tr, tl, n)
+                Vector2.Lerp(right, left, inset),
+                Vector2.Lerp(left,right,inset),
+                Vector2.Lerp(tl, tr, inset),
+                Vector2.Lerp(tr, tl, inset)
             });
             sensor.Position = position;
             light = new LightBase();
             light.PositionSource = this;
             light.Pulsing = true;
             light.OneShotPulse = true;
-            Vector2[] t = circles;
+            Vector2[] corners = circles;
             if (reversed)
             {
-                t = rCircles;
+                corners = rCircles;
             }
             for (int i = 0; i < 3; i++)
             {
                 // One flare per corner, all driven by the same light, so a single Trigger flashes
                 // all three.
-                LightFlare flare = new LightFlare(new ObjectPosition2D(t[i] + position, 0), 4.5f, 5, new Color(Util.GetColorScaledToWhite(Color.Green, 0.25f), 0.5f), light);
+                LightFlare flare = new LightFlare(new ObjectPosition2D(corners[i] + position, 0), 4.5f, 5, new Color(Util.GetColorScaledToWhite(Color.Green, 0.25f), 0.5f), light);
                 LightFlare.AddFlare(flare);
             }
         }
