@@ -13,8 +13,7 @@ namespace Pinball
     {
         public override ISceneObjectInitializer CreateInitializer()
         {
-            VectorModelInitializer initializer = new VectorModelInitializer(new HermitePolygonVectorModel());
-            return initializer;
+            return new VectorModelInitializer(new HermitePolygonVectorModel());
         }
 
         protected override void InitializeObject(VectorModelInitializer initializer, DrawablePolygonBody obj)
