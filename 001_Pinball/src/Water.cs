@@ -314,8 +314,8 @@ namespace Pinball
 
 			int numTris = numCellRows * numCellCols * 2;
 
-			float width = (float)numCellCols * dx;
-			float depth = (float)numCellRows * dz;
+			float width = numCellCols * dx;
+			float depth = numCellRows * dz;
 
 			// vertex buffer
 			verts = new Vector3[numVertRows * numVertCols];
