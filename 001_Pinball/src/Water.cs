@@ -332,8 +332,7 @@ namespace Pinball
 					verts[k].Y = -i * dz + yOffset;
 					verts[k].Z = 0.0f;
 
-					Matrix t = Matrix.CreateTranslation(center);
-					verts[k] = Vector3.Transform(verts[k], t);
+					verts[k] = Vector3.Transform(verts[k], Matrix.CreateTranslation(center));
 
 					++k; // next vertex
 				}
