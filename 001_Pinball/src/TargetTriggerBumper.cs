@@ -28,10 +28,10 @@ namespace Pinball
         {
             this.centerHeight = centerHeight;
             this.bumperSet = bumperSet;
-            CompositeModel cm = new CompositeModel();
-            cm.Components.Add(new PolygonVectorModel(Util.GenerateCircleVertices(radius, 20), new SceneModelParameters() { Color = Util.GetScaledColor(Color.White, 1), TextureName = "Target", Extrusion = thickness, IsCollisionEnabled = false }));
-            cm.Components.Add(new PolygonVectorModel(Util.GenerateRectangleVertices(radius, thickness), new SceneModelParameters() { IsVisible = false, IsCollisionEnabled = true }));
-            Init(cm, 0, true);
+            CompositeModel model = new CompositeModel();
+            model.Components.Add(new PolygonVectorModel(Util.GenerateCircleVertices(radius, 20), new SceneModelParameters() { Color = Util.GetScaledColor(Color.White, 1), TextureName = "Target", Extrusion = thickness, IsCollisionEnabled = false }));
+            model.Components.Add(new PolygonVectorModel(Util.GenerateRectangleVertices(radius, thickness), new SceneModelParameters() { IsVisible = false, IsCollisionEnabled = true }));
+            Init(model, 0, true);
             physicsBody.Position = position;
             physicsBody.Rotation = rotation;
         }
@@ -100,13 +100,13 @@ namespace Pinball
                 TargetTriggerBumper bumper = new TargetTriggerBumper(position, rotation, radius, centerHeight, thickness, this);
                 bumper.Activate();
                 bumpers.Add(bumper);
-                TextTextureRenderer ttr = new TextTextureRenderer(64, 64);
-                renderers.Add(ttr);
+                TextTextureRenderer renderer = new TextTextureRenderer(64, 64);
+                renderers.Add(renderer);
                 // letterPos carries over between calls, so letters must hold at least as many
                 // characters as targets added in total. The texture name then stays unique for
                 // each light.
-                ttr.RenderText(letters.Substring(letterPos++, 1), GameEngine.Engine.StandardFont, 50, Color.White, Color.TransparentBlack, PinballGame.Instance.CircleOutlineBlue, Color.White);
-                TexturedLight light = new TexturedLight(2.5f, Color.White, "TargetTriggerLightTexture" + letterPos, ttr.GetTexture());
+                renderer.RenderText(letters.Substring(letterPos++, 1), GameEngine.Engine.StandardFont, 50, Color.White, Color.TransparentBlack, PinballGame.Instance.CircleOutlineBlue, Color.White);
+                TexturedLight light = new TexturedLight(2.5f, Color.White, "TargetTriggerLightTexture" + letterPos, renderer.GetTexture());
                 
                 light.Position = position + lightPositioner;
                 light.Rotation = Util.GetAngle(lightPositioner) + MathHelper.ToRadians(180);
