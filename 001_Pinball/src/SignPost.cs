@@ -21,15 +21,15 @@ namespace Pinball
 			CompositeModel model = new CompositeModel();
 
 			// create the post
-			model.Components.Add(new PolygonVectorModel((Util.GenerateSquareVertices(0.5f)), new SceneModelParameters() { Color = color, Extrusion = postHeight, IsCollisionEnabled = false }));
-			model.Components.Add(new PolygonVectorModel((Util.GenerateRectangleVertices(width, 0.5f)), new SceneModelParameters() { Color = color, Extrusion = height, HeightOffset = postHeight, IsCollisionEnabled = false }));
+			model.Components.Add(new PolygonVectorModel(Util.GenerateSquareVertices(0.5f), new SceneModelParameters() { Color = color, Extrusion = postHeight, IsCollisionEnabled = false }));
+			model.Components.Add(new PolygonVectorModel(Util.GenerateRectangleVertices(width, 0.5f), new SceneModelParameters() { Color = color, Extrusion = height, HeightOffset = postHeight, IsCollisionEnabled = false }));
 			textRenderer = new TextTextureRenderer(texWidth, texHeight);
 			// Rendered once with empty text before its texture is handed to the face below.
 			textRenderer.RenderText("", GameEngine.Engine.StandardFont, 1.0f, Color.White, Color.Black, null, Color.White);
 			// The face is 95% of the board's width and 0.55 deep against the board's 0.5, and
 			// covers the middle 90% of its height. TextureName comes from the start point, so two
 			// signs at the same point share a name.
-			model.Components.Add(new PolygonVectorModel((Util.GenerateRectangleVertices(width * 0.95f, 0.55f)), new SceneModelParameters()
+			model.Components.Add(new PolygonVectorModel(Util.GenerateRectangleVertices(width * 0.95f, 0.55f), new SceneModelParameters()
 			{
 				Color = Color.White,
 				Extrusion = height * 0.9f,
