@@ -60,9 +60,9 @@ namespace Pinball
             // Extra components are optional; null adds nothing.
             if (extraComponents != null)
             {
-                foreach (SceneModel e in extraComponents)
+                foreach (SceneModel component in extraComponents)
                 {
-                    model.Components.Add(e);
+                    model.Components.Add(component);
                 }
             }
 
