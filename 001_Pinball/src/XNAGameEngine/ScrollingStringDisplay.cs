@@ -125,22 +125,22 @@ namespace XNAGameEngine
             {
                 // Strings run from currentStringPos back toward index 0. Once it goes below 0
                 // there is nothing older, so drawing stops early.
-                int currentString = currentStringPos - i;
-                if (currentString < 0)
+                int stringIndex = currentStringPos - i;
+                if (stringIndex < 0)
                 {
                     return;
                 }
 
                 // Positions past the end of the array, and null entries, leave a blank row. The
                 // scrolling keeps going, so all the text eventually moves out of view.
-                if (currentString < strings.Length && strings[currentString] != null)
+                if (stringIndex < strings.Length && strings[stringIndex] != null)
                 {
                     // Each line is scaled so its height equals textHeight, then centred
                     // horizontally.
-                    Vector2 size = font.MeasureString(strings[currentString]) * fontScale;
+                    Vector2 size = font.MeasureString(strings[stringIndex]) * fontScale;
                     float xOffset = (ContentLayout.Width - size.X) / 2;
 
-                    spriteBatch.DrawString(font, strings[currentString], new Vector2(xOffset,
+                    spriteBatch.DrawString(font, strings[stringIndex], new Vector2(xOffset,
                         yPosition), new Color(textColor, ContentLayout.Alpha * alpha), 0f, Vector2.Zero, fontScale, SpriteEffects.None, 0.5f);
 
                 }
