@@ -638,12 +638,12 @@ namespace Pinball
             boneTransformations[8] = Matrix.CreateRotationZ(-leftKneeJoint.GetJointAngle());
 
             // Render the avatar using the position of the torso physics body.
-            var avatarRenderer = Matrix.CreateScale(avatarScale * masterScale) *
-                                 Matrix.CreateRotationY(MathHelper.ToRadians(180)) * 
-                                 Matrix.CreateTranslation(new Vector3(bodyBody.PhysicsBody.GetWorldCenter() +
-                                    new Vector2(0, -avatar.AvatarDescription.Height * avatarScale / 2),
-                                    height));
-            avatar.Draw(ref viewMatrix, ref projectionMatrix, ref avatarRenderer, boneTransformations, expression);
+            var avatarWorldMatrix = Matrix.CreateScale(avatarScale * masterScale) *
+                                    Matrix.CreateRotationY(MathHelper.ToRadians(180)) * 
+                                    Matrix.CreateTranslation(new Vector3(bodyBody.PhysicsBody.GetWorldCenter() +
+                                       new Vector2(0, -avatar.AvatarDescription.Height * avatarScale / 2),
+                                       height));
+            avatar.Draw(ref viewMatrix, ref projectionMatrix, ref avatarWorldMatrix, boneTransformations, expression);
         }
 
         /// <summary>
@@ -663,7 +663,7 @@ namespace Pinball
         /// </summary>
         /// <param name="bodyA">The first body.</param>
         /// <param name="localAnchorA">The local position on the first body.</param>
-        /// <param name="bodyB">The secont body.</param>
+        /// <param name="bodyB">The second body.</param>
         /// <param name="localAnchorB">The local position on the second body.</param>
         private RevoluteJoint CreateJoint(Body bodyA, Vector2 localAnchorA, Body bodyB, Vector2 localAnchorB)
         {
@@ -681,9 +681,7 @@ namespace Pinball
 
             def.collideConnected = false;
 
-            RevoluteJoint joint = (RevoluteJoint)GameEngine.Engine.PhysicsWorld.CreateJoint(def);
-
-            return joint;
+            return (RevoluteJoint)GameEngine.Engine.PhysicsWorld.CreateJoint(def);
         }
 
         public void ResetAvatar()

@@ -314,8 +314,8 @@ namespace Pinball
 
 			int numTris = numCellRows * numCellCols * 2;
 
-			float width = (float)numCellCols * dx;
-			float depth = (float)numCellRows * dz;
+			float width = numCellCols * dx;
+			float depth = numCellRows * dz;
 
 			// vertex buffer
 			verts = new Vector3[numVertRows * numVertCols];
@@ -332,8 +332,7 @@ namespace Pinball
 					verts[k].Y = -i * dz + yOffset;
 					verts[k].Z = 0.0f;
 
-					Matrix t = Matrix.CreateTranslation(center);
-					verts[k] = Vector3.Transform(verts[k], t);
+					verts[k] = Vector3.Transform(verts[k], Matrix.CreateTranslation(center));
 
 					++k; // next vertex
 				}
