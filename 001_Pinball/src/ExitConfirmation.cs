@@ -27,14 +27,14 @@ namespace Pinball
             {
                 Text = " Yes, Exit  ",
                 Font = MainJumbotron.Font,
-                TextHeight = 25.714285f,
+                TextHeight = MainJumbotron.DefaultTextHeight,
             });
 
             debugButtons.AddButton(Microsoft.Xna.Framework.Input.Buttons.B, new TextBlock()
             {
                 Text = " No, Return",
                 Font = MainJumbotron.Font,
-                TextHeight = 25.714285f,
+                TextHeight = MainJumbotron.DefaultTextHeight,
             });
 
             debugButtons.VerticalPadding = 12.857142f;

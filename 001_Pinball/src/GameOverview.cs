@@ -100,7 +100,7 @@ namespace Pinball
                         },
                     },
                 },
-                25.714285f,
+                MainJumbotron.DefaultTextHeight,
                 delegate()
                 {
                     PinballGame.Instance.Jumbotron.GoBack();

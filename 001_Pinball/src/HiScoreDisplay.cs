@@ -26,7 +26,7 @@ namespace Pinball
             {
                 Text = name,
                 Font = MainJumbotron.Font,
-                TextHeight = 25.714285f,
+                TextHeight = MainJumbotron.DefaultTextHeight,
                 TextColor = Color.Orange,
                 HorizontalAlignment = EHorizontalAlignment.Center,
             });
