@@ -104,7 +104,7 @@ namespace Pinball
             // Pass 2: draw from renderTarget1 into renderTarget2,
             // using a shader to apply a horizontal gaussian blur filter.
             ShaderUtil.SetBlurEffectParameters(gaussianBlurEffect,
-                                      1.0f / (float)renderTarget1.Width, 0,
+                                      1.0f / renderTarget1.Width, 0,
                                       settings.BlurAmount);
 
             // Ping-pongs between the two targets; a pass cannot read and write the same target.
@@ -117,7 +117,7 @@ namespace Pinball
             // Pass 3: draw from renderTarget2 back into renderTarget1,
             // using a shader to apply a vertical gaussian blur filter.
             ShaderUtil.SetBlurEffectParameters(gaussianBlurEffect,
-                                      0, 1.0f / (float)renderTarget1.Height,
+                                      0, 1.0f / renderTarget1.Height,
                                       settings.BlurAmount);
 
             ShaderUtil.DrawFullscreenQuad(spriteBatch,

@@ -93,10 +93,10 @@ namespace Pinball
 			JumbotronVertex[] vertices = new JumbotronVertex[numPoints * 6];
 
 			// create each individual jumbotron screen pixel
-			float pointWidth = width / (float)numX;
+			float pointWidth = width / numX;
 			// Dots are laid out centered on the origin with row 0 at the top. Width 8 over 4 dots
 			// gives left edges -4, -2, 0 and 2.
-			float pointHeight = height / (float)numY;
+			float pointHeight = height / numY;
 			float xStart = -width / 2;
 			float yStart = height / 2;
 			int vertexIndex = 0;

@@ -105,7 +105,7 @@ namespace Pinball
                 RenderTargetHeight, GameEngine.Engine.GraphicsDevice.DepthStencilBuffer.Format);
             spriteBatch = new SpriteBatch(GameEngine.Engine.GraphicsDevice);
 
-            this.userInterface = new UserInterface(0, 0, (float)RenderTargetWidth, (float)RenderTargetHeight);
+            this.userInterface = new UserInterface(0, 0, RenderTargetWidth, RenderTargetHeight);
 
             this.camera = new SimpleCamera();
             // Lerp 0.5 smooths the camera's movement toward each new position.
@@ -385,7 +385,7 @@ namespace Pinball
             jumbotronViewMatrix = Matrix.CreateLookAt(camera.CameraPosition, camera.CameraFocus, Vector3.Transform(new Vector3(0, 0, 1), Matrix.CreateRotationX(MathHelper.ToRadians(-PinballGame.TableXRotation))));
             // The field of view is 15 degrees when following the ball and 45 for the scenery view.
             // The 16:9 aspect matches 320x180.
-            jumbotronProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians((float)(jumbotronMode == EJumbotronMode.InGame ? 15 : 45)), 16.0f / 9.0f, 1f, 20000.0f);
+            jumbotronProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(jumbotronMode == EJumbotronMode.InGame ? 15 : 45), 16.0f / 9.0f, 1f, 20000.0f);
         }
 
         /// <summary>
