@@ -378,8 +378,6 @@ namespace Pinball
                 camera.CameraFocus = Vector3.Transform(camera.CameraFocus, Scenery.WorldTranform);
             }
 
-            var lightDirection = Util.GetAngleUnitVector(MathHelper.ToRadians(-PinballGame.TableXRotation));
-
             // The up vector is world +Z tilted by the same table X rotation, so the picture stays
             // level with the tilted table.
             jumbotronViewMatrix = Matrix.CreateLookAt(camera.CameraPosition, camera.CameraFocus, Vector3.Transform(new Vector3(0, 0, 1), Matrix.CreateRotationX(MathHelper.ToRadians(-PinballGame.TableXRotation))));
@@ -394,8 +392,7 @@ namespace Pinball
         /// </summary>
         public void RenderTexture()
         {
-            TimeSpan elapsedTime = GameEngine.Engine.CurrentGameTime.ElapsedGameTime;
-            float msElapsed = (float)elapsedTime.TotalMilliseconds;
+            float msElapsed = (float)GameEngine.Engine.CurrentGameTime.ElapsedGameTime.TotalMilliseconds;
 
             explodingText.Update(msElapsed);
             // Forces a layout pass every frame, so animated text and alpha changes are placed
