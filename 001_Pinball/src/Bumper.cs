@@ -18,7 +18,7 @@ namespace Pinball
         /// Starts at float.MaxValue, so the very first hit is never held back by the 0.25 second
         /// cooldown.
         /// </summary>
-        private float secondsSinceLastBump = 3.402823E+38F;
+        private float secondsSinceLastBump = float.MaxValue;
         private bool bumped;
         public System.Action BumpAction { get { return bumpAction; } set { bumpAction = value; } }
         private System.Action bumpAction;
@@ -62,7 +62,7 @@ namespace Pinball
             if (PinballGame.Instance.PowerEnabled)
             {
                 collisionImpulse += impulse.normalImpulses[0];
-                collisionBody = ((IRagdollBody)otherBody).Ragdoll; ;
+                collisionBody = ((IRagdollBody)otherBody).Ragdoll;
             }
         }
 
