@@ -24,7 +24,7 @@ namespace Pinball
         private System.Action bumpAction;
         private LightBase light;
         private LightFlare lightFlare;
-        private Ragdoll collisionBody;
+        private Ragdoll collisionRagdoll;
 
         public Bumper()
         {
@@ -62,7 +62,7 @@ namespace Pinball
             if (PinballGame.Instance.PowerEnabled)
             {
                 collisionImpulse += impulse.normalImpulses[0];
-                collisionBody = ((IRagdollBody)otherBody).Ragdoll;
+                collisionRagdoll = ((IRagdollBody)otherBody).Ragdoll;
             }
         }
 
@@ -105,8 +105,8 @@ namespace Pinball
                 this.secondsSinceLastBump = 0;
                 // Integer division, so the force per body drops as the ragdoll gains bodies: 1
                 // body gives 10, 2 give 5, 3 give 3.
-                float numBallsFactor = 10 / collisionBody.Bodies.Length;
-                foreach (IRagdollBody body in collisionBody.Bodies)
+                float numBallsFactor = 10 / collisionRagdoll.Bodies.Length;
+                foreach (IRagdollBody body in collisionRagdoll.Bodies)
                 {
                     Vector2 dirVector = body.PhysicsBody.Position - Position;
                     dirVector.Normalize();
@@ -119,7 +119,7 @@ namespace Pinball
 
                 // Rumble only when the kicked ragdoll is the local
                 // player's.
-                if (collisionBody == PinballGame.Instance.Player.Body)
+                if (collisionRagdoll == PinballGame.Instance.Player.Body)
                 {
                     PinballGame.Instance.Player.GamePadManager.ForceFeedback.AddVibration(0.25f, 0.25f, 150);
                 }
