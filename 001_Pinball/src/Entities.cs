@@ -18,7 +18,7 @@ namespace Pinball
         /// Tilts the scenery by the table's X rotation and lowers it to ground level, so it lines
         /// up with the tilted table.
         /// </summary>
-        public static readonly Matrix WorldTranform = Matrix.CreateRotationX(MathHelper.ToRadians(-PinballGame.TableXRotation)) *
+        public static readonly Matrix WorldTransform = Matrix.CreateRotationX(MathHelper.ToRadians(-PinballGame.TableXRotation)) *
                 Matrix.CreateTranslation(new Vector3(0, 0, PinballGame.GroundOffset));
 
         private SkyBackdrop skyBackdrop;
@@ -53,15 +53,15 @@ namespace Pinball
             islandSand.Position = islandPosition;
             // The two palms stand 20 units either side of the island centre, leaning in opposite
             // directions.
-            palmTrees.Add(new PalmTree(new Vector2(islandPosition.X + 20, islandPosition.Y), -90, 6, WorldTranform));
-            palmTrees.Add(new PalmTree(new Vector2(islandPosition.X - 20, islandPosition.Y), 90, 6, WorldTranform));
+            palmTrees.Add(new PalmTree(new Vector2(islandPosition.X + 20, islandPosition.Y), -90, 6, WorldTransform));
+            palmTrees.Add(new PalmTree(new Vector2(islandPosition.X - 20, islandPosition.Y), 90, 6, WorldTransform));
 
             // yarr!
             if (!PinballGame.SockPuppetMode)
             {
                 // The boat is null in sock-puppet mode; Update and AddDrawablesToScene check the
                 // same flag before they touch it.
-                boat = new Boat(WorldTranform);
+                boat = new Boat(WorldTransform);
             }
         }
 
@@ -131,7 +131,7 @@ namespace Pinball
 
         public override Matrix GetWorldMatrix()
         {
-            return base.GetWorldMatrix() * Scenery.WorldTranform;
+            return base.GetWorldMatrix() * Scenery.WorldTransform;
         }
     }
 
@@ -164,7 +164,7 @@ namespace Pinball
         public override Matrix GetWorldMatrix()
         {
             // Only the translation is used, so the wall is never rotated.
-            return Matrix.CreateTranslation(new Vector3(Position.X, Position.Y, 0)) * Scenery.WorldTranform;
+            return Matrix.CreateTranslation(new Vector3(Position.X, Position.Y, 0)) * Scenery.WorldTransform;
         }
     }
 

@@ -374,8 +374,8 @@ namespace Pinball
                 camera.CameraFocus = new Vector3(5, 155, 77f);
 
                 // now transform with the scenery transform
-                camera.CameraPosition = Vector3.Transform(camera.CameraPosition, Scenery.WorldTranform);
-                camera.CameraFocus = Vector3.Transform(camera.CameraFocus, Scenery.WorldTranform);
+                camera.CameraPosition = Vector3.Transform(camera.CameraPosition, Scenery.WorldTransform);
+                camera.CameraFocus = Vector3.Transform(camera.CameraFocus, Scenery.WorldTransform);
             }
 
             // The up vector is world +Z tilted by the same table X rotation, so the picture stays
