@@ -35,7 +35,7 @@ namespace Pinball
         /// <summary>
         /// Don't call this on its own, only through <see cref="DropTargetSet.AddTargets"/>
         /// </summary>
-        public DropTarget(Vector2 postion, float rotation, Color color, Texture2D texture, DropTargetSet targetSet)
+        public DropTarget(Vector2 position, float rotation, Color color, Texture2D texture, DropTargetSet targetSet)
         {
             CompositeModel compositeModel = new CompositeModel();
 
@@ -56,7 +56,7 @@ namespace Pinball
             }));
 
             Init(compositeModel, dropTime, true);
-            Position = postion;
+            Position = position;
             Rotation = rotation;
             this.targetSet = targetSet;
         }
@@ -69,7 +69,7 @@ namespace Pinball
             if (physicsBody.IsActive() && !dropping)
             {
                 GameEngine.Engine.SoundManager.PlaySound("Clave2", Position);
-                targetSet.TargetDroppped(this);
+                targetSet.TargetDropped(this);
                 dropping = true;
             }
         }
@@ -152,7 +152,7 @@ namespace Pinball
             }
         }
 
-        public void TargetDroppped(DropTarget target)
+        public void TargetDropped(DropTarget target)
         {
             numDropped++;
             PinballGame.Instance.AddScore(PinballScore.DropTargetDropped);
