@@ -15,7 +15,7 @@ namespace Pinball
 
         const float baseFontScale = 1.3f;
 
-        const float initalTextSize = .1f;
+        const float initialTextSize = .1f;
 
         float finalTextSize = 1;
         float msSoFar;
@@ -38,7 +38,7 @@ namespace Pinball
 
             // Each showing starts from a tenth of the final scale. Without this reset a repeat
             // call would begin at the size the last text grew to.
-            FontScale = initalTextSize * baseFontScale;
+            FontScale = initialTextSize * baseFontScale;
         }
 
         public void Update(float msElapsed)

@@ -16,7 +16,7 @@ namespace Pinball
         /// This is indexed by (int)EGameType and must stay in the same order as
         /// PinballGame.GameTypeNames and that enum.
         /// </summary>
-        static string[] GameTypeDescrptions = new string[]
+        static string[] GameTypeDescriptions = new string[]
         {
             "Steer your Avatar as it\ncareens around the table.",
             "Time-limited mayhem\nwith multiple Avatars.",
@@ -174,7 +174,7 @@ namespace Pinball
 
             // An enum value outside both arrays throws IndexOutOfRangeException here.
             title.Text = PinballGame.GameTypeNames[(int)gameType];
-            description.Text = GameTypeDescrptions[(int)gameType];
+            description.Text = GameTypeDescriptions[(int)gameType];
         }
     }
 }
