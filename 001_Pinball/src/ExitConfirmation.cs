@@ -22,24 +22,24 @@ namespace Pinball
                 HorizontalAlignment = EHorizontalAlignment.Center,
             });
 
-            ButtonBar debugButtons = new ButtonBar();
-            debugButtons.AddButton(Microsoft.Xna.Framework.Input.Buttons.A, new TextBlock()
+            ButtonBar buttonBar = new ButtonBar();
+            buttonBar.AddButton(Microsoft.Xna.Framework.Input.Buttons.A, new TextBlock()
             {
                 Text = " Yes, Exit  ",
                 Font = MainJumbotron.Font,
                 TextHeight = MainJumbotron.DefaultTextHeight,
             });
 
-            debugButtons.AddButton(Microsoft.Xna.Framework.Input.Buttons.B, new TextBlock()
+            buttonBar.AddButton(Microsoft.Xna.Framework.Input.Buttons.B, new TextBlock()
             {
                 Text = " No, Return",
                 Font = MainJumbotron.Font,
                 TextHeight = MainJumbotron.DefaultTextHeight,
             });
 
-            debugButtons.VerticalPadding = 12.857142f;
+            buttonBar.VerticalPadding = 12.857142f;
 
-            Children.Add(debugButtons);
+            Children.Add(buttonBar);
         }
 
         public override void HandleGamePadInput(GamePadManager gamePadManager)
