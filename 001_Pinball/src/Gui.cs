@@ -29,11 +29,11 @@ namespace Pinball
             this.exitAction = exitAction;
             DoHighlight = false;
 
-            foreach (GameMenuObject g in menuObjects)
+            foreach (GameMenuObject menuObject in menuObjects)
             {
                 Children.Add(new TextBlock
                 {
-                    Text = g.Name,
+                    Text = menuObject.Name,
                     Font = MainJumbotron.Font,
                     TextHeight = itemHeight,
                     Height = itemHeight,
@@ -65,9 +65,9 @@ namespace Pinball
                 // or a menu opened by the action.
                 gamePadManager.PressedButtons.Clear();
                 GameEngine.Engine.SoundManager.PlaySound("MenuSelect");
-                GameMenuObject obj = menuObjects[selectedIndex];
-                if (obj.SelectAction != null)
-                    obj.SelectAction();
+                GameMenuObject selectedObject = menuObjects[selectedIndex];
+                if (selectedObject.SelectAction != null)
+                    selectedObject.SelectAction();
             }
             else if (exitAction!=null && gamePadManager.PressedButtons.Contains(Buttons.B))
             {
