@@ -26,9 +26,9 @@ namespace Pinball
         {
             attractMS = 0;
             attractMode = ELightAttractMode.UpDown;
-            foreach (LightBase b in lights)
+            foreach (LightBase light in lights)
             {
-                b.DeTrigger();
+                light.DeTrigger();
             }
         }
 
@@ -55,18 +55,18 @@ namespace Pinball
                     float height = Math.Abs((float)Math.Sin(2 * (float)Math.PI * (attractMS / 8000)));
                     float dist = height * 160;
                     
-                    foreach (LightBase b in lights)
+                    foreach (LightBase light in lights)
                     {
-                        float distToLight = Math.Abs(dist - b.Position.Length());
+                        float distToLight = Math.Abs(dist - light.Position.Length());
                         // Lights within 20 units of the band fade linearly with distance. For
                         // example, at 5 units away the alpha is 0.75.
                         if (distToLight < 20)
                         {
-                            b.Alpha = (20 - distToLight) / 20;
+                            light.Alpha = (20 - distToLight) / 20;
                         }
                         else
                         {
-                            b.Alpha = 0;
+                            light.Alpha = 0;
                         }
                     }
                     break;
@@ -75,19 +75,19 @@ namespace Pinball
                     // The target angle swings between +0.5 and -0.5 radians and back over each
                     // 4000 ms phase, starting at +0.5 because of the quarter-period offset.
                     float sinLerp = (float)Math.Sin(Math.PI/2 + 2*Math.PI * (attractMS / 4000)) / 2;
-                    foreach (LightBase b in lights)
+                    foreach (LightBase light in lights)
                     {
-                        float lightAngle = Util.GetAngle(b.Position);
+                        float lightAngle = Util.GetAngle(light.Position);
                         float diff = Math.Abs(Util.AngularDifference(lightAngle, sinLerp));
                         // Lights within 0.2 radians of the target angle fade linearly, so 0.1
                         // radians off gives an alpha of 0.5.
                         if (diff < .2f)
                         {
-                            b.Alpha = (.2f - diff) / .2f;
+                            light.Alpha = (.2f - diff) / .2f;
                         }
                         else
                         {
-                            b.Alpha = 0;
+                            light.Alpha = 0;
                         }
                     }
                     break;
