@@ -31,16 +31,16 @@ namespace Pinball
                 HorizontalAlignment = EHorizontalAlignment.Center,
             });
 
-            Dock scoreRideStack = new Dock();
+            Dock scoresDock = new Dock();
 
             firstFive = new VerticalStack();
             firstFive.HorizontalAlignment = EHorizontalAlignment.Stretch;
-            scoreRideStack.Children.Add(firstFive);
+            scoresDock.Children.Add(firstFive);
             secondFive = new VerticalStack();
             secondFive.HorizontalAlignment = EHorizontalAlignment.Stretch;
-            scoreRideStack.Children.Add(secondFive);
+            scoresDock.Children.Add(secondFive);
 
-            Children.Add(scoreRideStack);
+            Children.Add(scoresDock);
         }
 
         public void UpdateScores(PinballHiScore[] scores)
