@@ -16,9 +16,9 @@ namespace Pinball
 
             // Rotating 180 degrees about X and then -Pi about Z flips the model to face the
             // table's coordinate system before scaling.
-            Matrix otherWorldTransform = Matrix.CreateRotationX(MathHelper.ToRadians(180.0f)) * Matrix.CreateRotationZ(-MathHelper.Pi);
+            Matrix modelOrientation = Matrix.CreateRotationX(MathHelper.ToRadians(180.0f)) * Matrix.CreateRotationZ(-MathHelper.Pi);
 
-            worldMatrix = model.Root.Transform * Matrix.CreateScale(0.075f) * otherWorldTransform;
+            worldMatrix = model.Root.Transform * Matrix.CreateScale(0.075f) * modelOrientation;
 
             avatar = new BoatAvatar();
             avatar.Avatar = new Avatar();
