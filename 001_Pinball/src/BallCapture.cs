@@ -52,15 +52,15 @@ namespace Pinball
             this.captureAction = captureAction;
             this.releaseAction = releaseAction;
 
-            Vector2 perpAngle = Util.GetAngleUnitVector(angle);
+            Vector2 perpDirection = Util.GetAngleUnitVector(angle);
             // Perpendicular to the capture angle; the sensor sits half a radius along it and the
             // ejection pushes the opposite way.
-            perpAngle = new Vector2(-perpAngle.Y, perpAngle.X);
+            perpDirection = new Vector2(-perpDirection.Y, perpDirection.X);
 
             Init(new PolygonVectorModel(Util.GenerateRectangleVertices(0.1f, radius * 2),
                                         new SceneModelParameters() { IsVisible = false, Extrusion = 5.0f, IsSensor = true, IsCollisionEnabled = true}),
                  0.0f, true);
-            PhysicsBody.Position = position + perpAngle * radius / 2.0f;
+            PhysicsBody.Position = position + perpDirection * radius / 2.0f;
             PhysicsBody.Rotation = -angle;
 
             light = new TexturedLight(radius, Color.White, "BallCaptureTexture", PinballGame.Instance.CircleOutlineRed);
@@ -73,7 +73,7 @@ namespace Pinball
                 LightFlare.AddFlare(flare);
             }
 
-            ejectForce = -perpAngle * 2000f;
+            ejectForce = -perpDirection * 2000f;
         }
 
         public override void  BeginContact(Contact contact, PolygonBody otherBody)
