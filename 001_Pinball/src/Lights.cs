@@ -263,8 +263,8 @@ namespace Pinball
             srcVertices = Util.GenerateRectangleVertices(width, height);
             this.textureName = textureName;
             this.texture = texture;
-            // The alpha of 0.99 is assumed to keep the light in the translucent path. The shown
-            // code does not confirm this.
+            // The alpha of 0.99 keeps the light on the blended drawing path, which TexturedPolygon
+            // picks for any colour below full alpha.
             this.color = new Color(color, .99f);
             extrusion = .1f;
             Init();
