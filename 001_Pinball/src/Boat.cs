@@ -64,7 +64,7 @@ namespace Pinball
                     firstTime = false;
                 }
 
-                // Speed is 0.05 units per millisecond, for example 50 units per second.
+                // Speed is 0.05 units per millisecond, that is 50 units per second.
                 velocity *= 0.05f;
 
                 distanceToNext = Vector2.Distance(movePoints[nextPointPos], movePoints[pointPos]);
