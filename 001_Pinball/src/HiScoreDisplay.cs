@@ -78,9 +78,9 @@ namespace Pinball
             // Each half swaps alpha between 0 and 1 over 150 ms, so the two halves always fade in
             // opposite directions.
             PinballGame.Instance.InterpolationManager.AddInterpolator(
-                new FloatValueInterpolator(firstFive, "Alpha", firstFive.Alpha, 1.0f - firstFive.Alpha, 150));
+                new FloatValueInterpolator(firstFive, "Alpha", firstFive.Alpha, 1.0f - firstFive.Alpha, MainJumbotron.TextTransitionMS));
             PinballGame.Instance.InterpolationManager.AddInterpolator(
-                new FloatValueInterpolator(secondFive, "Alpha", secondFive.Alpha, 1.0f - secondFive.Alpha, 150));
+                new FloatValueInterpolator(secondFive, "Alpha", secondFive.Alpha, 1.0f - secondFive.Alpha, MainJumbotron.TextTransitionMS));
 
             if (PinballGame.SockPuppetMode)
             {

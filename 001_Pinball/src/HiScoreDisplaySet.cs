@@ -130,13 +130,13 @@ namespace Pinball
             // Visible at alpha 0.
             activeDisplay.StopDisplayToggle();
             PinballGame.Instance.InterpolationManager.AddInterpolator(
-                new FloatValueInterpolator(activeDisplay, "Alpha", activeDisplay.Alpha, 0, 150));
+                new FloatValueInterpolator(activeDisplay, "Alpha", activeDisplay.Alpha, 0, MainJumbotron.TextTransitionMS));
 
             activeDisplay = (HiScoreDisplay)Children[activePos];
             activeDisplay.Visible = true;
 
             PinballGame.Instance.InterpolationManager.AddInterpolator(
-                new FloatValueInterpolator(activeDisplay, "Alpha", 0, 1, 150));
+                new FloatValueInterpolator(activeDisplay, "Alpha", 0, 1, MainJumbotron.TextTransitionMS));
 
             // The incoming table restarts at its first five and sets its own timer.
             activeDisplay.StartDisplayToggle();
