@@ -29,9 +29,8 @@ namespace Pinball
         {
             if (PinballGame.SockPuppetMode)
             {
-                // Sock-puppet mode always shows table 3 and never rotates. This assumes the
-                // sock-puppet type is index 3.
-                activePos = 3;
+                // Sock-puppet mode always shows the sock-puppet table and never rotates.
+                activePos = (int)EGameType.SockPuppetPinball;
             }
             else
             {
