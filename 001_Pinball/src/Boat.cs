@@ -16,9 +16,9 @@ namespace Pinball
 
             // Rotating 180 degrees about X and then -Pi about Z flips the model to face the
             // table's coordinate system before scaling.
-            Matrix otherWorldTransform = Matrix.CreateRotationX(MathHelper.ToRadians(180.0f)) * Matrix.CreateRotationZ(-MathHelper.Pi);
+            Matrix modelOrientation = Matrix.CreateRotationX(MathHelper.ToRadians(180.0f)) * Matrix.CreateRotationZ(-MathHelper.Pi);
 
-            worldMatrix = model.Root.Transform * Matrix.CreateScale(0.075f) * otherWorldTransform;
+            worldMatrix = model.Root.Transform * Matrix.CreateScale(0.075f) * modelOrientation;
 
             avatar = new BoatAvatar();
             avatar.Avatar = new Avatar();
@@ -64,7 +64,7 @@ namespace Pinball
                     firstTime = false;
                 }
 
-                // Speed is 0.05 units per millisecond, for example 50 units per second.
+                // Speed is 0.05 units per millisecond, that is 50 units per second.
                 velocity *= 0.05f;
 
                 distanceToNext = Vector2.Distance(movePoints[nextPointPos], movePoints[pointPos]);

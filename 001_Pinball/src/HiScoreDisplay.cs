@@ -26,21 +26,21 @@ namespace Pinball
             {
                 Text = name,
                 Font = MainJumbotron.Font,
-                TextHeight = 25.714285f,
+                TextHeight = MainJumbotron.DefaultTextHeight,
                 TextColor = Color.Orange,
                 HorizontalAlignment = EHorizontalAlignment.Center,
             });
 
-            Dock scoreRideStack = new Dock();
+            Dock scoresDock = new Dock();
 
             firstFive = new VerticalStack();
             firstFive.HorizontalAlignment = EHorizontalAlignment.Stretch;
-            scoreRideStack.Children.Add(firstFive);
+            scoresDock.Children.Add(firstFive);
             secondFive = new VerticalStack();
             secondFive.HorizontalAlignment = EHorizontalAlignment.Stretch;
-            scoreRideStack.Children.Add(secondFive);
+            scoresDock.Children.Add(secondFive);
 
-            Children.Add(scoreRideStack);
+            Children.Add(scoresDock);
         }
 
         public void UpdateScores(PinballHiScore[] scores)
@@ -78,9 +78,9 @@ namespace Pinball
             // Each half swaps alpha between 0 and 1 over 150 ms, so the two halves always fade in
             // opposite directions.
             PinballGame.Instance.InterpolationManager.AddInterpolator(
-                new FloatValueInterpolator(firstFive, "Alpha", firstFive.Alpha, 1.0f - firstFive.Alpha, 150));
+                new FloatValueInterpolator(firstFive, "Alpha", firstFive.Alpha, 1.0f - firstFive.Alpha, MainJumbotron.TextTransitionMS));
             PinballGame.Instance.InterpolationManager.AddInterpolator(
-                new FloatValueInterpolator(secondFive, "Alpha", secondFive.Alpha, 1.0f - secondFive.Alpha, 150));
+                new FloatValueInterpolator(secondFive, "Alpha", secondFive.Alpha, 1.0f - secondFive.Alpha, MainJumbotron.TextTransitionMS));
 
             if (PinballGame.SockPuppetMode)
             {

@@ -29,9 +29,8 @@ namespace Pinball
         {
             if (PinballGame.SockPuppetMode)
             {
-                // Sock-puppet mode always shows table 3 and never rotates. This assumes the
-                // sock-puppet type is index 3.
-                activePos = 3;
+                // Sock-puppet mode always shows the sock-puppet table and never rotates.
+                activePos = (int)EGameType.SockPuppetPinball;
             }
             else
             {
@@ -130,13 +129,13 @@ namespace Pinball
             // Visible at alpha 0.
             activeDisplay.StopDisplayToggle();
             PinballGame.Instance.InterpolationManager.AddInterpolator(
-                new FloatValueInterpolator(activeDisplay, "Alpha", activeDisplay.Alpha, 0, 150));
+                new FloatValueInterpolator(activeDisplay, "Alpha", activeDisplay.Alpha, 0, MainJumbotron.TextTransitionMS));
 
             activeDisplay = (HiScoreDisplay)Children[activePos];
             activeDisplay.Visible = true;
 
             PinballGame.Instance.InterpolationManager.AddInterpolator(
-                new FloatValueInterpolator(activeDisplay, "Alpha", 0, 1, 150));
+                new FloatValueInterpolator(activeDisplay, "Alpha", 0, 1, MainJumbotron.TextTransitionMS));
 
             // The incoming table restarts at its first five and sets its own timer.
             activeDisplay.StartDisplayToggle();

@@ -105,7 +105,7 @@ namespace Pinball
                 RenderTargetHeight, GameEngine.Engine.GraphicsDevice.DepthStencilBuffer.Format);
             spriteBatch = new SpriteBatch(GameEngine.Engine.GraphicsDevice);
 
-            this.userInterface = new UserInterface(0, 0, (float)RenderTargetWidth, (float)RenderTargetHeight);
+            this.userInterface = new UserInterface(0, 0, RenderTargetWidth, RenderTargetHeight);
 
             this.camera = new SimpleCamera();
             // Lerp 0.5 smooths the camera's movement toward each new position.
@@ -374,18 +374,16 @@ namespace Pinball
                 camera.CameraFocus = new Vector3(5, 155, 77f);
 
                 // now transform with the scenery transform
-                camera.CameraPosition = Vector3.Transform(camera.CameraPosition, Scenery.WorldTranform);
-                camera.CameraFocus = Vector3.Transform(camera.CameraFocus, Scenery.WorldTranform);
+                camera.CameraPosition = Vector3.Transform(camera.CameraPosition, Scenery.WorldTransform);
+                camera.CameraFocus = Vector3.Transform(camera.CameraFocus, Scenery.WorldTransform);
             }
-
-            var lightDirection = Util.GetAngleUnitVector(MathHelper.ToRadians(-PinballGame.TableXRotation));
 
             // The up vector is world +Z tilted by the same table X rotation, so the picture stays
             // level with the tilted table.
             jumbotronViewMatrix = Matrix.CreateLookAt(camera.CameraPosition, camera.CameraFocus, Vector3.Transform(new Vector3(0, 0, 1), Matrix.CreateRotationX(MathHelper.ToRadians(-PinballGame.TableXRotation))));
             // The field of view is 15 degrees when following the ball and 45 for the scenery view.
             // The 16:9 aspect matches 320x180.
-            jumbotronProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians((float)(jumbotronMode == EJumbotronMode.InGame ? 15 : 45)), 16.0f / 9.0f, 1f, 20000.0f);
+            jumbotronProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(jumbotronMode == EJumbotronMode.InGame ? 15 : 45), 16.0f / 9.0f, 1f, 20000.0f);
         }
 
         /// <summary>
@@ -394,8 +392,7 @@ namespace Pinball
         /// </summary>
         public void RenderTexture()
         {
-            TimeSpan elapsedTime = GameEngine.Engine.CurrentGameTime.ElapsedGameTime;
-            float msElapsed = (float)elapsedTime.TotalMilliseconds;
+            float msElapsed = (float)GameEngine.Engine.CurrentGameTime.ElapsedGameTime.TotalMilliseconds;
 
             explodingText.Update(msElapsed);
             // Forces a layout pass every frame, so animated text and alpha changes are placed
