@@ -21,7 +21,7 @@ namespace Pinball
         private static Vector2[] circles;
         private static Vector2[] rCircles;
         private float collisionImpulse;
-        private float secondsSinceLastBump = 3.402823E+38F;
+        private float secondsSinceLastBump = float.MaxValue;
         private Ragdoll collisionBody;
         private bool bumped;
         private Vector2 bumpDirection;
