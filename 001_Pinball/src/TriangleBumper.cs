@@ -22,7 +22,7 @@ namespace Pinball
         private static Vector2[] rCircles;
         private float collisionImpulse;
         private float secondsSinceLastBump = float.MaxValue;
-        private Ragdoll collisionBody;
+        private Ragdoll collisionRagdoll;
         private bool bumped;
         private Vector2 bumpDirection;
         private LightBase light;
@@ -229,7 +229,7 @@ namespace Pinball
             if (PinballGame.Instance.PowerEnabled && otherBody is IRagdollBody)
             {
                 collisionImpulse += impulse.normalImpulses[0];
-                collisionBody = ((IRagdollBody)otherBody).Ragdoll;
+                collisionRagdoll = ((IRagdollBody)otherBody).Ragdoll;
             }
         }
 
@@ -256,13 +256,13 @@ namespace Pinball
                 }
                 // Integer division, so the force drops as the ragdoll gains bodies: 2 bodies halve
                 // it.
-                bump *= 10 / collisionBody.Bodies.Length;
-                foreach (IRagdollBody body in collisionBody.Bodies)
+                bump *= 10 / collisionRagdoll.Bodies.Length;
+                foreach (IRagdollBody body in collisionRagdoll.Bodies)
                 {
                     body.PhysicsBody.ApplyLinearImpulse(bumpDirection * bump, body.PhysicsBody.GetWorldCenter());
                 }
 
-                if (collisionBody == PinballGame.Instance.Player.Body)
+                if (collisionRagdoll == PinballGame.Instance.Player.Body)
                 {
                     PinballGame.Instance.Player.GamePadManager.ForceFeedback.AddVibration(0.25f, 0.25f, 150);
                 }
