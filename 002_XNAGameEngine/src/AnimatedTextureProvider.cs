@@ -43,20 +43,20 @@ namespace XNAGameEngine
 
         public Texture2D GetTexture(object obj)
         {
-            IAnimatedObject obj2 = (IAnimatedObject)obj;
+            IAnimatedObject animatedObject = (IAnimatedObject)obj;
 
             // Each call moves the object's animation on by 0.2 times its speed, so frames advance
             // once per draw. At speed 1, five calls move one frame.
-            obj2.AnimationPos += 0.2f * obj2.AnimationSpeed;
+            animatedObject.AnimationPos += 0.2f * animatedObject.AnimationSpeed;
 
-            if (obj2.Animation == null)
-                return textures[(int) obj2.AnimationPos % textures.Length];
+            if (animatedObject.Animation == null)
+                return textures[(int) animatedObject.AnimationPos % textures.Length];
 
             // The animation name must have been added before, or the dictionary lookup throws.
-            int[] framesForAnimation = this.animations[obj2.Animation];
+            int[] framesForAnimation = this.animations[animatedObject.Animation];
             // The position is taken modulo the frame count, then mapped to a texture index; for
             // frames {3,5} and position 3.4, index 5 is used.
-            return textures[framesForAnimation[((int)obj2.AnimationPos % framesForAnimation.Length)]];
+            return textures[framesForAnimation[((int)animatedObject.AnimationPos % framesForAnimation.Length)]];
         }
     }
 }
