@@ -68,11 +68,11 @@ namespace XNAGameEngine
         {
             // An existing collection with this name wins: only its menu texture is replaced and
             // the passed-in collection is discarded, so callers must use the return value.
-            EditableObjectCollection doc = GetObjectCollection(name);
-            if (doc != null)
+            EditableObjectCollection existingCollection = GetObjectCollection(name);
+            if (existingCollection != null)
             {
-                doc.MenuTexture = menuTexture;
-                objectCollection = doc.ObjectCollection;
+                existingCollection.MenuTexture = menuTexture;
+                objectCollection = existingCollection.ObjectCollection;
             }
             else
             {
