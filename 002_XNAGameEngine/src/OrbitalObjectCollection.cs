@@ -61,7 +61,7 @@ namespace XNAGameEngine
 
             // The orbited body must already be in the scene under OrbitBodyName, or the lookup
             // throws.
-            DrawablePolygonBody orbiter = (DrawablePolygonBody)(GameEngine.Engine.Scene.NamedObjects[orbitBodyName]);
+            DrawablePolygonBody orbitBody = (DrawablePolygonBody)(GameEngine.Engine.Scene.NamedObjects[orbitBodyName]);
 
             for (int i = 0; i < numBands; i++)
             {
@@ -72,15 +72,15 @@ namespace XNAGameEngine
                     // Jitters the radius by up to a quarter band either side; with a 15-unit band
                     // that is plus or minus 3.75.
                     float rad = radius - radiusBandLength / 4 + (float)(GameEngine.Engine.Random.NextDouble() * (radiusBandLength / 2));
-                    obj.PhysicsBody.Position = orbiter.Position + new Vector2(rad * (float)Math.Sin(rotation), rad * (float)Math.Cos(rotation));
+                    obj.PhysicsBody.Position = orbitBody.Position + new Vector2(rad * (float)Math.Sin(rotation), rad * (float)Math.Cos(rotation));
                     obj.PhysicsBody.ApplyTorque((-2f + (float)(GameEngine.Engine.Random.NextDouble() * 4d)) * 10f);
-                    // The direction is taken from the orbiter, so the speed points tangentially
-                    // wherever the orbiter sits.
-                    Vector2 forceNormal = obj.PhysicsBody.Position - orbiter.Position;
+                    // The direction is taken from the orbited body, so the speed points tangentially
+                    // wherever the orbited body sits.
+                    Vector2 forceNormal = obj.PhysicsBody.Position - orbitBody.Position;
                     forceNormal.Normalize();
                     // Treats the gravitational constant as 1, so the acceleration is mass divided
                     // by radius squared.
-                    float centripetalA = orbiter.PhysicsBody.GetMass() / (rad * rad); // G = 1
+                    float centripetalA = orbitBody.PhysicsBody.GetMass() / (rad * rad); // G = 1
                     // Circular orbit speed is sqrt(a * r); with mass 1000 at r 100, a is 0.1 and
                     // the speed is sqrt(10), about 3.16.
                     forceNormal *= (float)Math.Sqrt(centripetalA * rad);
