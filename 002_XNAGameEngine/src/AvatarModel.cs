@@ -44,7 +44,7 @@ namespace XNAGameEngine
 		/// <summary>
 		/// One matrix per avatar bone; the loop below reads this many bones from each animation.
 		/// </summary>
-		protected Matrix[] blendBones = new Matrix[71];
+		protected Matrix[] blendBones = new Matrix[AvatarRenderer.BoneCount];
 		#endregion
 		
 		#region Blending period
