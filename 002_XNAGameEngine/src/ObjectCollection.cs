@@ -138,7 +138,7 @@ namespace XNAGameEngine
 
         public virtual ISceneObjectInitializer CreateInitializer()
         {
-            return (ISceneObjectInitializer)new U();
+            return new U();
         }
 
         /// <summary>
