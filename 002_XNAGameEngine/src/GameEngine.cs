@@ -305,8 +305,7 @@ namespace XNAGameEngine
 		/// </summary>
 		private void PhysicsRun()
 		{
-			Thread thread = Thread.CurrentThread;
-			thread.SetProcessorAffinity(3);
+			Thread.CurrentThread.SetProcessorAffinity(3);
 			Stopwatch timer = new Stopwatch();
 			timer.Start();
 			while (!stopPhysics)
