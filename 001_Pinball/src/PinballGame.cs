@@ -875,7 +875,7 @@ namespace Pinball
             physicsWorld.Gravity = new Vector2(0, -40);
 
             // Sets the longest physics step; a longer time between steps is stepped as 5 ms.
-            minPhysicsFrameMS = 5;
+            maxPhysicsFrameMS = 5;
         }
 
         /// <summary>

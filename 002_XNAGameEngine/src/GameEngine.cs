@@ -90,7 +90,7 @@ namespace XNAGameEngine
 		public bool IsFirstPhysicsFrame { get { return isFirstPhysicsFrame; } }
 		protected float physicsMSElapsed;
 		public float PhysicsMSElapsed { get { return physicsMSElapsed; } }
-		protected float minPhysicsFrameMS = 10;
+		protected float maxPhysicsFrameMS = 10;
 		public World PhysicsWorld { get { return physicsWorld; } }
 		public Body StaticWorldBody { get { return staticWorldBody; } }
 		protected FPSCounter physicsFPS = new FPSCounter();
@@ -327,10 +327,10 @@ namespace XNAGameEngine
 				}
 
 				// Example: 150,000 ticks over 10,000 ticks per ms gives 15 ms. That is above
-				// minPhysicsFrameMS of 10, so the step is 10 ms instead.
+				// maxPhysicsFrameMS of 10, so the step is 10 ms instead.
 				float elapsedMS = timer.Elapsed.Ticks / (float)TimeSpan.TicksPerMillisecond;
-				if (elapsedMS > minPhysicsFrameMS) // If the physics takes too long, step by the longest allowed time
-					elapsedMS = minPhysicsFrameMS;
+				if (elapsedMS > maxPhysicsFrameMS) // If the physics takes too long, step by the longest allowed time
+					elapsedMS = maxPhysicsFrameMS;
 
 				timer.Reset(); timer.Start();
 				if (physicsStarted)
@@ -463,8 +463,8 @@ namespace XNAGameEngine
 			{
 				// Same cap as on the physics thread. A frame longer than 10 ms is stepped as 10 ms,
 				// so a long hitch does not produce one large step.
-				if (elapsed > minPhysicsFrameMS) // If the physics takes too long, step by the longest allowed time
-					elapsed = minPhysicsFrameMS;
+				if (elapsed > maxPhysicsFrameMS) // If the physics takes too long, step by the longest allowed time
+					elapsed = maxPhysicsFrameMS;
 				this.UpdatePhysics(elapsed);
 			}
 		}
