@@ -418,7 +418,7 @@ namespace XNAGameEngine
 					return;
 				}
 
-				// If we were paused by the guide then call the "RetrunedFromGuide" method to let derived classes deal with however
+				// If we were paused by the guide then call the "ReturnedFromGuide" method to let derived classes deal with however
 				// they would like to handle a restart from the Guide.
 				if (pausedByGuide)
 				{
