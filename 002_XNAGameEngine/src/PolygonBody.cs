@@ -11,7 +11,6 @@ namespace XNAGameEngine
     using Microsoft.Xna.Framework.Storage;
     using XmlDB;
     using Box2D.XNA;
-using System.Runtime.CompilerServices;
 
     /// <summary>
     /// Physics body whose fixtures are built from vertex outlines or circles; the Box2D body
@@ -31,18 +30,7 @@ using System.Runtime.CompilerServices;
 
         protected bool isActive;
 
-        private DisabledHandler bodyDisabled;
-
-        public event DisabledHandler BodyDisabled {
-            [MethodImpl(MethodImplOptions.Synchronized)]
-            add {
-                bodyDisabled += value;
-            }
-            [MethodImpl(MethodImplOptions.Synchronized)]
-            remove {
-                bodyDisabled -= value;
-            }
-        }
+        public event DisabledHandler BodyDisabled;
 
 
         private string collisionSound;
@@ -363,8 +351,8 @@ using System.Runtime.CompilerServices;
             if (this.isActive)
             {
                 // Handlers run while the body is still active, before its state is cleared.
-                if (this.bodyDisabled != null)
-                    this.bodyDisabled(this, new EventArgs());
+                if (this.BodyDisabled != null)
+                    this.BodyDisabled(this, new EventArgs());
 
                 this.isActive = false;
                 this.physicsBody.SetActive(false);
