@@ -49,7 +49,7 @@ namespace XNAGameEngine
             get { return this.physicsBody; }
         }
 
-        protected List<Fixture> PhysicsShapes
+        protected List<Fixture> PhysicsFixtures
         {
             get { return this.physicsFixtures; }
         }
