@@ -11,12 +11,4 @@ namespace XNAGameEngine
     /// Same shape as EventHandler: a sender and event arguments.
     /// </summary>
     public delegate void DisabledHandler(object o, EventArgs e);
-
-    public enum EHorizontalAlignment
-    {
-        Left,
-        Right,
-        Center,
-        Stretch
-    }
 }

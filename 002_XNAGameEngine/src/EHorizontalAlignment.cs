@@ -1,0 +1,10 @@
+namespace XNAGameEngine
+{
+    public enum EHorizontalAlignment
+    {
+        Left,
+        Right,
+        Center,
+        Stretch
+    }
+}
