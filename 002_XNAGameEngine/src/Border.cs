@@ -32,7 +32,7 @@ namespace XNAGameEngine
                 borderThickness = value;
                 // Keeps all four wrap margins equal to the thickness, so the child sits inside the
                 // strips and not under them.
-                leftWrapWdith = rightWrapWidth = topWrapHeight = bottomWrapHeight = borderThickness;
+                leftWrapWidth = rightWrapWidth = topWrapHeight = bottomWrapHeight = borderThickness;
 
             }
         }

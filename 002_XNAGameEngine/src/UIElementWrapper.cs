@@ -16,7 +16,7 @@ namespace XNAGameEngine
     /// </summary>
     public class UIElementWrapper : UIElement
     {
-        protected float leftWrapWdith;
+        protected float leftWrapWidth;
         protected float rightWrapWidth;
         protected float topWrapHeight;
         protected float bottomWrapHeight;
@@ -37,7 +37,7 @@ namespace XNAGameEngine
             height = 0;
             if (child != null)
                 child.GetSize(out width, out height);
-            width += leftWrapWdith + rightWrapWidth;
+            width += leftWrapWidth + rightWrapWidth;
             height += topWrapHeight + bottomWrapHeight;
         }
         #endregion
@@ -48,8 +48,8 @@ namespace XNAGameEngine
             // The child gets the content area shrunk by the margins and inherits this element's
             // alpha. With margins of 2 and a width of 100, the child starts at x+2 and is 96 wide.
             if (child != null)
-                child.SetLayout(new UILayout(new Vector2(ContentLayout.Offset.X + leftWrapWdith, ContentLayout.Offset.Y + topWrapHeight),
-                    ContentLayout.Width - (leftWrapWdith + rightWrapWidth), 
+                child.SetLayout(new UILayout(new Vector2(ContentLayout.Offset.X + leftWrapWidth, ContentLayout.Offset.Y + topWrapHeight),
+                    ContentLayout.Width - (leftWrapWidth + rightWrapWidth), 
                     ContentLayout.Height - (topWrapHeight + bottomWrapHeight), alpha));
         }
         #endregion
