@@ -93,7 +93,7 @@ namespace XNAGameEngine
             float newAlpha = textColor.A / 255f * ContentLayout.Alpha * alpha;
             if (dropShadowed)
                 spriteBatch.DrawString(font, text, ContentLayout.Offset, new Color(Color.Black, newAlpha), 0, new Vector2(-textHeight * 0.075f), fontScale, SpriteEffects.None, 0.51f);
-            spriteBatch.DrawString(font, text, ContentLayout.Offset, new Color(textColor, newAlpha), 0, Vector2.Zero, fontScale, SpriteEffects.None, 0.5f);
+            spriteBatch.DrawString(font, text, ContentLayout.Offset, new Color(textColor, newAlpha), 0, Vector2.Zero, fontScale, SpriteEffects.None, UserInterface.MidgroundDepth);
         }
         #endregion
 

@@ -59,7 +59,7 @@ namespace XNAGameEngine
         protected override void DrawContents(SpriteBatch spriteBatch)
         {
             // The alpha comes from layout alpha times element alpha and replaces the tint colour's
-            // own alpha. zOffset moves the layer away from 0.5.
+            // own alpha. zOffset moves the layer away from MidgroundDepth.
             spriteBatch.Draw(texture,
                 new Rectangle(
                    (int)ContentLayout.Offset.X,
@@ -68,7 +68,7 @@ namespace XNAGameEngine
                    (int)ContentLayout.Height),
                 null,
                 new Color(color, ContentLayout.Alpha * alpha),
-                0, Vector2.Zero, SpriteEffects.None, 0.5f + zOffset);
+                0, Vector2.Zero, SpriteEffects.None, UserInterface.MidgroundDepth + zOffset);
         }
         #endregion
 

@@ -52,7 +52,7 @@ namespace XNAGameEngine
                                   0,
                                   (int)(curElement.ContentLayout.Width + curElement.HorizontalPadding * 2),
                                   (int)(curElement.ContentLayout.Height + curElement.VerticalPadding * 2)), new Color(highlightTint, newAlpha), 0, Vector2.Zero,
-                1, SpriteEffects.None, 0.6f);
+                1, SpriteEffects.None, UserInterface.BackgroundDepth);
             }
             // Children are drawn after the highlight.
             base.DrawContents(spriteBatch);

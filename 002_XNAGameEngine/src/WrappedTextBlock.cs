@@ -61,7 +61,7 @@ namespace XNAGameEngine
 
             foreach (string line in textLines)
             {
-                spriteBatch.DrawString(font, line, pos, textColor, 0, Vector2.Zero, fontScale, SpriteEffects.None, 0.5f);
+                spriteBatch.DrawString(font, line, pos, textColor, 0, Vector2.Zero, fontScale, SpriteEffects.None, UserInterface.MidgroundDepth);
                 // Every line advances by the same height, taken from the last layout.
                 pos.Y += textHeight;
             }
