@@ -50,8 +50,7 @@ namespace XNAGameEngine
             set
             {
                 textHeight = value;
-                float newScale = textHeight / absTextHeight;
-                FontScale = newScale;
+                FontScale = textHeight / absTextHeight;
             }
         }
         #endregion

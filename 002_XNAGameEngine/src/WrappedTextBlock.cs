@@ -145,8 +145,7 @@ namespace XNAGameEngine
 
             // Measuring "Wy" covers both ascender and descender, so every line gets the same
             // height whatever characters it holds.
-            Vector2 vec2 = font.MeasureString("Wy");
-            textHeight = vec2.Y * fontScale;
+            textHeight = font.MeasureString("Wy").Y * fontScale;
         }
         #endregion
     }
