@@ -111,10 +111,10 @@ namespace XNAGameEngine
         /// </summary>
         void CalculateTextSize()
         {
-            Vector2 vec = font.MeasureString(text);
-            absTextHeight = vec.Y;
-            textWidth = vec.X * fontScale;
-            textHeight = vec.Y * fontScale;
+            Vector2 textSize = font.MeasureString(text);
+            absTextHeight = textSize.Y;
+            textWidth = textSize.X * fontScale;
+            textHeight = textSize.Y * fontScale;
         }
         #endregion
     }

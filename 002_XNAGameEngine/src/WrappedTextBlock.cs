@@ -80,9 +80,9 @@ namespace XNAGameEngine
             float max = 0;
             foreach (string line in textLines)
             {
-                Vector2 vec = font.MeasureString(line);
-                if (vec.X > max)
-                    max = vec.X;
+                Vector2 lineSize = font.MeasureString(line);
+                if (lineSize.X > max)
+                    max = lineSize.X;
             }
             width = max * fontScale;
         }
@@ -104,44 +104,44 @@ namespace XNAGameEngine
             int spaceIndex = 0;
             int spaceLength = 0;
 
-            string temp = "";
+            string currentLine = "";
 
             while (index < text.Length)
             {
                 char c = text[index];
                 if (c == '\n')
                 {
-                    textLines.Add(temp);
-                    temp = "";
+                    textLines.Add(currentLine);
+                    currentLine = "";
                     spaceLength = 0;
                 }
                 else
                 {
-                    temp += c;
-                    Vector2 vec = font.MeasureString(temp);
+                    currentLine += c;
+                    Vector2 lineSize = font.MeasureString(currentLine);
                     if (c == ' ')
                     {
                         spaceIndex = index;
-                        spaceLength = temp.Length - 1;
+                        spaceLength = currentLine.Length - 1;
 
                     }
 
-                    if (vec.X * fontScale > ContentLayout.Width && spaceLength != 0)
+                    if (lineSize.X * fontScale > ContentLayout.Width && spaceLength != 0)
                     {
-                        textLines.Add(temp.Substring(0, spaceLength));
+                        textLines.Add(currentLine.Substring(0, spaceLength));
                         index = spaceIndex;
 
                         spaceLength = 0;
 
-                        temp = "";
+                        currentLine = "";
                     }
                 }
                 index++;
             }
 
             // Keeps text after the last break. Empty text gives no lines.
-            if (!string.IsNullOrEmpty(temp))
-                textLines.Add(temp);
+            if (!string.IsNullOrEmpty(currentLine))
+                textLines.Add(currentLine);
 
             // Measuring "Wy" covers both ascender and descender, so every line gets the same
             // height whatever characters it holds.
