@@ -61,7 +61,7 @@ namespace XNAGameEngine
             }
         }
 
-        public float XOffSet
+        public float XOffset
         {
             get { return xOffset; }
             set { xOffset = value; }
@@ -285,7 +285,7 @@ namespace XNAGameEngine
         /// </summary>
         public bool HandleKey(Keys key, bool caps)
         {
-            char s;
+            char character;
             switch (key)
             {
                 case Keys.Enter:
@@ -307,10 +307,10 @@ namespace XNAGameEngine
                     InputMoveRight();
                     return true;
                 default:
-                    s = GetASCII(key, caps);
-                    if (s != 0)
+                    character = GetASCII(key, caps);
+                    if (character != 0)
                     {
-                        AddInputCharacter(s);
+                        AddInputCharacter(character);
                         return true;
                     }
                     break;
@@ -328,9 +328,9 @@ namespace XNAGameEngine
 
         protected override void GetTextSize(string text, out float textWidth, out float textHeight)
         {
-            Vector2 os = font.MeasureString(text);
-            textWidth = os.X;
-            textHeight = os.Y;
+            Vector2 textSize = font.MeasureString(text);
+            textWidth = textSize.X;
+            textHeight = textSize.Y;
         }
 
 
@@ -346,116 +346,116 @@ namespace XNAGameEngine
         /// </summary>
         private char GetASCII(Keys key, bool caps)
         {
-            char s = (char)0;
+            char character = (char)0;
             switch (key)
             {
                 case Keys.D1:
                     if (caps) 
-                        s ='!';
+                        character ='!';
                     break;
                 case Keys.D2:
                     if (caps) 
-                        s ='@';
+                        character ='@';
                     break;
                 case Keys.D3:
                     if (caps) 
-                        s ='#';
+                        character ='#';
                     break;
                 case Keys.D4:
                     if (caps) 
-                        s ='$';
+                        character ='$';
                     break;
                 case Keys.D5:
                     if (caps) 
-                        s ='%';
+                        character ='%';
                     break;
                 case Keys.D6:
                     if (caps) 
-                        s ='^';
+                        character ='^';
                     break;
                 case Keys.D7:
                     if (caps) 
-                        s ='&';
+                        character ='&';
                     break;
                 case Keys.D8:
                     if (caps) 
-                        s ='*';
+                        character ='*';
                     break;
                 case Keys.D9:
                     if (caps) 
-                        s ='(';
+                        character ='(';
                     break;
                 case Keys.D0:
                     if (caps) 
-                        s =')';
+                        character =')';
                     break;
                 case Keys.Space:
-                    s = ' ';
+                    character = ' ';
                     break;
                 case Keys.OemQuestion:
                     if (caps) 
-                        s ='?';
+                        character ='?';
                     else
-                        s = '/';
+                        character = '/';
                     break;
                 case Keys.OemPeriod:
                     if (caps) 
-                        s ='>';
+                        character ='>';
                     else
-                        s = '.';
+                        character = '.';
                     break;
                 case Keys.OemComma:
                     if (caps) 
-                        s ='<';
+                        character ='<';
                     else
-                        s = ',';
+                        character = ',';
                     break;
                 case Keys.OemSemicolon:
                     if (caps) 
-                        s =':';
+                        character =':';
                     else
-                        s = ';';
+                        character = ';';
                     break;
                 case Keys.OemPlus:
                     if (caps) 
-                        s ='+';
+                        character ='+';
                     else
-                        s = '=';
+                        character = '=';
                     break;
                 case Keys.OemMinus:
                     if (caps) 
-                        s ='_';
+                        character ='_';
                     else
-                        s = '-';
+                        character = '-';
                     break;
                 case Keys.OemQuotes:
                     if (caps) 
-                        s ='"';
+                        character ='"';
                     else
-                        s = '\'';
+                        character = '\'';
                     break;
             }
-            if (s == (char) 0)
+            if (character == (char) 0)
             {
                 // Keys.A–Z and D0–D9 have the same values as ASCII 'A'–'Z' and '0'–'9', so the
                 // cast gives the letter or digit directly. Adding 32 turns an upper-case letter
                 // into lower case ('A' 65 → 'a' 97).
-                char lwr = (char) key;
-                if (lwr >= (char) 65 && lwr <= (char) 90)
+                char keyChar = (char) key;
+                if (keyChar >= (char) 65 && keyChar <= (char) 90)
                 {
                     if (caps) 
-                        return lwr;
-                    return (char) (lwr + 32);
+                        return keyChar;
+                    return (char) (keyChar + 32);
                 }
 
                 // Digits reach this check only without caps, since shifted digits were already
                 // mapped to symbols above.
-                if (lwr >= (char) 48 && lwr <= (char) 57)
+                if (keyChar >= (char) 48 && keyChar <= (char) 57)
                 {
-                    return lwr;
+                    return keyChar;
                 }
             }
-            return s;
+            return character;
         }
 
     }
