@@ -144,8 +144,7 @@ namespace XNAGameEngine
             // The line is echoed and raised to listeners before it goes into history. A handler
             // that reads history will not see it yet.
             AddLine(">" + currentInput);
-            LineInputEventArgs args = new LineInputEventArgs(currentInput);
-            this.OnLineInput(args);
+            this.OnLineInput(new LineInputEventArgs(currentInput));
             history.Add(currentInput);
             // Resets the cursor past the newest entry, so the next HistoryUp recalls the line just
             // entered.

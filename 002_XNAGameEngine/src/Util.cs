@@ -557,8 +557,7 @@ namespace XNAGameEngine
         {
             foreach (var srcVertex in srcVertices)
             {
-                var v = srcVertex + offset;
-                yield return v;
+                yield return srcVertex + offset;
             }
         }
 
@@ -566,8 +565,7 @@ namespace XNAGameEngine
         {
             foreach (var srcVertex in srcVertices)
             {
-                var v = Vector2.Transform(srcVertex, transform);
-                yield return v;
+                yield return Vector2.Transform(srcVertex, transform);
             }
         }
 
@@ -596,8 +594,7 @@ namespace XNAGameEngine
 
                 for (int j = 0; j < steps; j++)
                 {
-                    Vector2 p2 = Vector2.Hermite(controlPoints[i], tangent1, controlPoints[idx1], tangent2, (float)(j+1)/steps);
-                    yield return p2;
+                    yield return Vector2.Hermite(controlPoints[i], tangent1, controlPoints[idx1], tangent2, (float)(j+1)/steps);
                 }
             }
         }
