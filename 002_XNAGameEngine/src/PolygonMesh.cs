@@ -112,56 +112,56 @@ namespace XNAGameEngine
         {
             VertexPositionNormalColoredTexture[] verts;
             int[] idxs;
-            int numID = 0;
-            int numLID = 0;
+            int numTopIndices = 0;
+            int numIndices = 0;
             // Without explicit indices the outline is triangulated here. Either way, the first
-            // numID indices cover the top face.
+            // numTopIndices indices cover the top face.
             if (srcIndices == null)
             {
-                Triangulator t = new Triangulator(srcVertices);
-                t.Triangulate();
-                List<int> l = t.GetTriangleIndices();
-                numLID = l.Count;
-                numID = numLID;
+                Triangulator triangulator = new Triangulator(srcVertices);
+                triangulator.Triangulate();
+                List<int> triangleIndices = triangulator.GetTriangleIndices();
+                numIndices = triangleIndices.Count;
+                numTopIndices = numIndices;
                 if (drawBottom)
                 {
                     // The bottom face reuses the top triangle count with its own vertex copy. Each
                     // side wall adds two triangles (6 indices) and 4 vertices.
-                    numLID *= 2;
+                    numIndices *= 2;
                 }
                 if (extrusion > 0)
                 {
-                    numLID += srcVertices.Length * 6;
+                    numIndices += srcVertices.Length * 6;
                 }
-                idxs = new int[numLID];
-                l.CopyTo(idxs);
+                idxs = new int[numIndices];
+                triangleIndices.CopyTo(idxs);
             }
             else
             {
-                numLID = srcIndices.Length;
-                numID = numLID;
+                numIndices = srcIndices.Length;
+                numTopIndices = numIndices;
                 if (drawBottom)
                 {
-                    numLID *= 2;
+                    numIndices *= 2;
                 }
                 if (extrusion > 0)
                 {
-                    numLID += srcVertices.Length * 6;
+                    numIndices += srcVertices.Length * 6;
                 }
-                idxs = new int[numLID];
+                idxs = new int[numIndices];
                 srcIndices.CopyTo(idxs, 0);
             }
             numVertices = srcVertices.Length;
-            int triVert = numVertices;
+            int numAllVertices = numVertices;
             if (drawBottom)
             {
-                triVert *= 2;
+                numAllVertices *= 2;
             }
             if (extrusion > 0)
             {
-                triVert += srcVertices.Length * 4;
+                numAllVertices += srcVertices.Length * 4;
             }
-            verts = new VertexPositionNormalColoredTexture[triVert];
+            verts = new VertexPositionNormalColoredTexture[numAllVertices];
             int i = 0;
             int j;
             for (j = 0; j < numVertices; j++)
@@ -193,7 +193,7 @@ namespace XNAGameEngine
             {
                 Util.CalculateTextureCoordinates(srcVertices, verts, numVertices);
             }
-            int idx = numID;
+            int idx = numTopIndices;
 
             if (drawBottom)
             {
@@ -215,14 +215,14 @@ namespace XNAGameEngine
                     }
                     i++;
                 }
-                for (int k = 0; k < numID; k++)
+                for (int k = 0; k < numTopIndices; k++)
                 {
                     // The top indices are copied in reverse order and shifted onto the bottom
                     // copies. Reversing the winding makes the bottom face point down. For example,
                     // top triangle (0,1,2) with 4 vertices becomes (6,5,4).
-                    idxs[idx + k] = idxs[numID - (k + 1)] + numVertices;
+                    idxs[idx + k] = idxs[numTopIndices - (k + 1)] + numVertices;
                 }
-                idx += numID;
+                idx += numTopIndices;
             }
             if (extrusion > 0)
             {
@@ -310,9 +310,9 @@ namespace XNAGameEngine
             // numVertices now counts every vertex, bottom copies and walls included, because Draw
             // passes it as the vertex range.
             numVertices = i;
-            // Every index slot allocated above is filled, so numLID / 3 is the exact triangle
+            // Every index slot allocated above is filled, so numIndices / 3 is the exact triangle
             // count.
-            numPrimitives = numLID / 3;
+            numPrimitives = numIndices / 3;
             // A second Init (a pooled polygon reused) releases the buffers of the first.
             if (vertexBuffer != null)
             {
@@ -326,13 +326,13 @@ namespace XNAGameEngine
             // above 32767 wrap to negative shorts but keep the same bit pattern.
             if (verts.Length < 65535)
             {
-                short[] uidx = new short[idxs.Length];
+                short[] shortIndices = new short[idxs.Length];
 				for (int k = 0; k < idxs.Length; k++)
 				{
-					uidx[k] = (short)idxs[k];
+					shortIndices[k] = (short)idxs[k];
 				}
-				indexBuffer = new IndexBuffer(graphicsDevice, uidx.Length * 2, BufferUsage.WriteOnly, IndexElementSize.SixteenBits);
-				indexBuffer.SetData(uidx);
+				indexBuffer = new IndexBuffer(graphicsDevice, shortIndices.Length * 2, BufferUsage.WriteOnly, IndexElementSize.SixteenBits);
+				indexBuffer.SetData(shortIndices);
             }
             else
             {
