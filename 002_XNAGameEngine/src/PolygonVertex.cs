@@ -50,10 +50,10 @@ namespace XNAGameEngine
         public float GetAABBArea() 
         {
             // Previous and Next must be linked; an unlinked vertex throws here.
-            float minX = (float)Math.Min(Math.Min(Previous.Position.X, this.Position.X), Next.Position.X);
-            float maxX = (float)Math.Max(Math.Max(Previous.Position.X, this.Position.X), Next.Position.X);
-            float minY = (float)Math.Min(Math.Min(Previous.Position.Y, this.Position.Y), Next.Position.Y);
-            float maxY = (float)Math.Max(Math.Max(Previous.Position.Y, this.Position.Y), Next.Position.Y);
+            float minX = Math.Min(Math.Min(Previous.Position.X, this.Position.X), Next.Position.X);
+            float maxX = Math.Max(Math.Max(Previous.Position.X, this.Position.X), Next.Position.X);
+            float minY = Math.Min(Math.Min(Previous.Position.Y, this.Position.Y), Next.Position.Y);
+            float maxY = Math.Max(Math.Max(Previous.Position.Y, this.Position.Y), Next.Position.Y);
 
             // Uses the three points of this corner; for (0,0), (2,1) and (1,3) the box is 2 by 3,
             // area 6.
@@ -63,10 +63,10 @@ namespace XNAGameEngine
         public PolygonAABB GetAABB()
         {
             PolygonAABB aabb = new PolygonAABB();
-            aabb.Min.X = (float)Math.Min(Math.Min(Previous.Position.X, this.Position.X), Next.Position.X);
-            aabb.Max.X = (float)Math.Max(Math.Max(Previous.Position.X, this.Position.X), Next.Position.X);
-            aabb.Min.Y = (float)Math.Min(Math.Min(Previous.Position.Y, this.Position.Y), Next.Position.Y);
-            aabb.Max.Y = (float)Math.Max(Math.Max(Previous.Position.Y, this.Position.Y), Next.Position.Y);
+            aabb.Min.X = Math.Min(Math.Min(Previous.Position.X, this.Position.X), Next.Position.X);
+            aabb.Max.X = Math.Max(Math.Max(Previous.Position.X, this.Position.X), Next.Position.X);
+            aabb.Min.Y = Math.Min(Math.Min(Previous.Position.Y, this.Position.Y), Next.Position.Y);
+            aabb.Max.Y = Math.Max(Math.Max(Previous.Position.Y, this.Position.Y), Next.Position.Y);
             return aabb;
         }
 
@@ -77,10 +77,10 @@ namespace XNAGameEngine
         public PolygonAABB AddToAABB(ref PolygonAABB srcAABB)
         {
             PolygonAABB aabb = new PolygonAABB();
-            aabb.Min.X = (float)Math.Min(srcAABB.Min.X, Math.Min(Math.Min(Previous.Position.X, this.Position.X), Next.Position.X));
-            aabb.Max.X = (float)Math.Max(srcAABB.Max.X, Math.Max(Math.Max(Previous.Position.X, this.Position.X), Next.Position.X));
-            aabb.Min.Y = (float)Math.Min(srcAABB.Min.Y, Math.Min(Math.Min(Previous.Position.Y, this.Position.Y), Next.Position.Y));
-            aabb.Max.Y = (float)Math.Max(srcAABB.Max.Y, Math.Max(Math.Max(Previous.Position.Y, this.Position.Y), Next.Position.Y));
+            aabb.Min.X = Math.Min(srcAABB.Min.X, Math.Min(Math.Min(Previous.Position.X, this.Position.X), Next.Position.X));
+            aabb.Max.X = Math.Max(srcAABB.Max.X, Math.Max(Math.Max(Previous.Position.X, this.Position.X), Next.Position.X));
+            aabb.Min.Y = Math.Min(srcAABB.Min.Y, Math.Min(Math.Min(Previous.Position.Y, this.Position.Y), Next.Position.Y));
+            aabb.Max.Y = Math.Max(srcAABB.Max.Y, Math.Max(Math.Max(Previous.Position.Y, this.Position.Y), Next.Position.Y));
             return aabb;
         }
     }
