@@ -19,12 +19,12 @@ namespace XNAGameEngine
         /// </summary>
         public virtual Vector2[] GetVertexArray()
         {
-            IEnumerable<Vector2> vert = GetVertices();
-            if (vert == null)
+            IEnumerable<Vector2> vertices = GetVertices();
+            if (vertices == null)
             {
                 return null;
             }
-            return new List<Vector2>(vert).ToArray();
+            return new List<Vector2>(vertices).ToArray();
         }
 
         /// <summary>

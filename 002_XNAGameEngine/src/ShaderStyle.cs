@@ -91,13 +91,13 @@ namespace XNAGameEngine
             {
                 shaderEffect.CurrentTechnique.Passes[j].Begin();
                 
-                foreach (DrawingStyle d in drawingStyles)
+                foreach (DrawingStyle drawingStyle in drawingStyles)
                 {
                     // A static provider is asked for its texture once per style; an animated one
                     // is asked for each object.
-                    if (d.TextureProvider.IsStatic)
+                    if (drawingStyle.TextureProvider.IsStatic)
                     {
-                        Texture2D tex = d.TextureProvider.GetTexture(null);
+                        Texture2D tex = drawingStyle.TextureProvider.GetTexture(null);
                         if (tex != null)
                         {
                             shaderEffect.Texture = tex;
@@ -106,53 +106,53 @@ namespace XNAGameEngine
                         else
                             shaderEffect.TextureEnabled = false;
 
-                        shaderEffect.DiffuseColor = d.BaseColor;
+                        shaderEffect.DiffuseColor = drawingStyle.BaseColor;
 
-                        foreach (IDrawableObject o in d.Objects)
+                        foreach (IDrawableObject drawableObject in drawingStyle.Objects)
                         {
                             if (needToTransform)
-                                shaderEffect.World = o.GetWorldMatrix() * this.worldTransform;
+                                shaderEffect.World = drawableObject.GetWorldMatrix() * this.worldTransform;
                             else
-                                shaderEffect.World = o.GetWorldMatrix();
+                                shaderEffect.World = drawableObject.GetWorldMatrix();
 
                             // Objects that provide their own alpha override the style's alpha.
-                            if (o is IAlphaProvider)
-                                shaderEffect.Alpha = ((IAlphaProvider)o).Alpha;
+                            if (drawableObject is IAlphaProvider)
+                                shaderEffect.Alpha = ((IAlphaProvider)drawableObject).Alpha;
                             else
-                                shaderEffect.Alpha = d.Alpha;
+                                shaderEffect.Alpha = drawingStyle.Alpha;
 
                             // Changes made inside an active pass must be committed before each
                             // draw.
                             shaderEffect.CommitChanges();
-                            o.Draw();
+                            drawableObject.Draw();
                         }
                     }
                     else
                     {
-                        shaderEffect.DiffuseColor = d.BaseColor;
+                        shaderEffect.DiffuseColor = drawingStyle.BaseColor;
 
-                        shaderEffect.Alpha = d.Alpha;
+                        shaderEffect.Alpha = drawingStyle.Alpha;
 
-                        foreach (IDrawableObject o in d.Objects)
+                        foreach (IDrawableObject drawableObject in drawingStyle.Objects)
                         {
                             // Each call also advances that object's animation.
-                            Texture2D tex2 = d.TextureProvider.GetTexture(o);
+                            Texture2D tex = drawingStyle.TextureProvider.GetTexture(drawableObject);
 
-                            if (tex2 != null)
+                            if (tex != null)
                             {
-                                shaderEffect.Texture = tex2;
+                                shaderEffect.Texture = tex;
                                 shaderEffect.TextureEnabled = true;
                             }
                             else
                                 shaderEffect.TextureEnabled = false;
 
                             if (needToTransform)
-                                shaderEffect.World = o.GetWorldMatrix() * this.worldTransform;
+                                shaderEffect.World = drawableObject.GetWorldMatrix() * this.worldTransform;
                             else
-                                shaderEffect.World = o.GetWorldMatrix();
+                                shaderEffect.World = drawableObject.GetWorldMatrix();
 
                             shaderEffect.CommitChanges();
-                            o.Draw();
+                            drawableObject.Draw();
                         }
                     }
                 }
