@@ -112,8 +112,7 @@ namespace XNAGameEngine
         {
             foreach (ISceneObject sceneObject in activeObjects)
             {
-                T obj = (T)sceneObject;
-                obj.AddDrawablesToScene(scene);
+                ((T)sceneObject).AddDrawablesToScene(scene);
             }
         }
 
@@ -124,8 +123,7 @@ namespace XNAGameEngine
         {
             foreach (ISceneObject sceneObject in ActiveObjects)
             {
-                T obj = (T)sceneObject;
-                DeactivateObject(obj);
+                DeactivateObject((T)sceneObject);
             }
             ProcessDeactivatedObjects();
         }
