@@ -94,9 +94,9 @@ namespace XNAGameEngine
         /// Row-major indexing, where the third argument is the row length and callers pass the
         /// texture width. With a width of 4, pixel (1,2) is index 9.
         /// </summary>
-        public static void SetTexturePixel(ref Color[] data, int height, int x, int y, Color color)
+        public static void SetTexturePixel(ref Color[] data, int width, int x, int y, Color color)
         {
-            data[x + (y * height)] = color;
+            data[x + (y * width)] = color;
         }
     }
 }
