@@ -178,8 +178,7 @@ namespace XNAGameEngine
         {
             foreach (TriangleEdge edge in possibleEdges)
             {
-                PolygonAABB newAABB = edge.TriangleVertex.AddToAABB(ref currentAABB);
-                edge.AABBArea = newAABB.GetArea();
+                edge.AABBArea = edge.TriangleVertex.AddToAABB(ref currentAABB).GetArea();
             }
 
             possibleEdges.Sort();
