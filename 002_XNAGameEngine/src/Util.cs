@@ -32,8 +32,8 @@ namespace XNAGameEngine
 
         public static Vector2 GetLineSegmentNormal(Vector2 vec1, Vector2 vec2)
         {
-            Vector2 vecLength = vec2-vec1;
-            Vector2 normal = new Vector2(-vecLength.Y, vecLength.X);
+            Vector2 direction = vec2-vec1;
+            Vector2 normal = new Vector2(-direction.Y, direction.X);
             // A zero-length segment normalizes to NaN components.
             normal.Normalize();
 
