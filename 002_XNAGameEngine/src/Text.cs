@@ -242,10 +242,10 @@ namespace XNAGameEngine
                 // visible for 0–499 ms and hidden for 500–999 ms.
                 if (elapsed.TotalMilliseconds%cursorBlinkMS < (cursorBlinkMS / 2))
                 {
-                    float cursorOffset, tmp;
+                    float cursorOffset, textHeight;
                     // The cursor x is the measured width of the prompt plus the text before the
                     // cursor, so it sits after the character at currentInputPos.
-                    GetTextSize(">" + currentInput.Substring(0, currentInputPos), out cursorOffset, out tmp);
+                    GetTextSize(">" + currentInput.Substring(0, currentInputPos), out cursorOffset, out textHeight);
                     RenderText("_", xOffset + cursorOffset, (lineNum * lineStep) + yOffset);
                 }
                 lineNum++;
