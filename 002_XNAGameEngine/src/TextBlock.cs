@@ -50,8 +50,7 @@ namespace XNAGameEngine
             set
             {
                 textHeight = value;
-                float newScale = textHeight / absTextHeight;
-                FontScale = newScale;
+                FontScale = textHeight / absTextHeight;
             }
         }
         #endregion
@@ -93,7 +92,7 @@ namespace XNAGameEngine
             float newAlpha = textColor.A / 255f * ContentLayout.Alpha * alpha;
             if (dropShadowed)
                 spriteBatch.DrawString(font, text, ContentLayout.Offset, new Color(Color.Black, newAlpha), 0, new Vector2(-textHeight * 0.075f), fontScale, SpriteEffects.None, 0.51f);
-            spriteBatch.DrawString(font, text, ContentLayout.Offset, new Color(textColor, newAlpha), 0, Vector2.Zero, fontScale, SpriteEffects.None, 0.5f);
+            spriteBatch.DrawString(font, text, ContentLayout.Offset, new Color(textColor, newAlpha), 0, Vector2.Zero, fontScale, SpriteEffects.None, UserInterface.MidgroundDepth);
         }
         #endregion
 
@@ -112,10 +111,10 @@ namespace XNAGameEngine
         /// </summary>
         void CalculateTextSize()
         {
-            Vector2 vec = font.MeasureString(text);
-            absTextHeight = vec.Y;
-            textWidth = vec.X * fontScale;
-            textHeight = vec.Y * fontScale;
+            Vector2 textSize = font.MeasureString(text);
+            absTextHeight = textSize.Y;
+            textWidth = textSize.X * fontScale;
+            textHeight = textSize.Y * fontScale;
         }
         #endregion
     }
