@@ -1,7 +1,7 @@
 namespace XNAGameEngine
 {
 	/// <summary>
-	/// Used by InputListener to notify about new input lines.
+	/// Used by TextConsole to notify about new input lines.
 	/// </summary>
 	public delegate void LineInputHandler( object o, LineInputEventArgs e );
 }

@@ -1,7 +1,7 @@
 namespace XNAGameEngine
 {
 	/// <summary>
-	/// Used by InputListener to notify about mouse clicks.
+	/// Used by MouseManager to notify about mouse clicks.
 	/// </summary>
 	public delegate void MouseClickHandler( object o, MouseClickEventArgs e );
 }
