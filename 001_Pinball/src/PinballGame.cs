@@ -246,7 +246,7 @@ namespace Pinball
         /// <summary>
         /// Ball release point in the plunger lane, X = 50, Y = -20.
         /// </summary>
-        public static readonly Vector2 StartPostion = new Vector2(50, -30 + 10);
+        public static readonly Vector2 StartPosition = new Vector2(50, -30 + 10);
 
         public static PinballGame Instance
         {
@@ -442,7 +442,7 @@ namespace Pinball
             SimpleCamera.Lerp = .003f;
             // Camera position and desired position are set together so the first frame does not
             // lerp in from the origin.
-            SimpleCamera.CameraPosition = SimpleCamera.DesiredCameraPostion =new Vector3(LookatX, TableTop - 55, TableYOffset + 25 + 2);
+            SimpleCamera.CameraPosition = SimpleCamera.DesiredCameraPosition =new Vector3(LookatX, TableTop - 55, TableYOffset + 25 + 2);
             SimpleCamera.CameraFocus = SimpleCamera.DesiredCameraFocus = new Vector3(LookatX, TableTop, TableYOffset - 1);
             SimpleCamera.FieldOfView = MathHelper.ToRadians(45);
 
@@ -1145,12 +1145,12 @@ namespace Pinball
                     if (player.GamePadManager.CurrentState.IsButtonDown(Buttons.DPadUp))
                     {
                         SimpleCamera.DesiredCameraFocus = new Vector3(LookatX, TableTop, -10);
-                        SimpleCamera.DesiredCameraPostion = new Vector3(SimpleCamera.CameraPosition.X,
+                        SimpleCamera.DesiredCameraPosition = new Vector3(SimpleCamera.CameraPosition.X,
                                 SimpleCamera.CameraPosition.Y, 50);
                     }
                     else
                     {
-                        SimpleCamera.DesiredCameraPostion = mainCameraPosition;
+                        SimpleCamera.DesiredCameraPosition = mainCameraPosition;
 
                         if (trackedPosition.Y < minLookatY)
                         {
@@ -1635,10 +1635,10 @@ namespace Pinball
                 otherRagdoll.Drained = false;
                 otherRagdoll.SetRandomAvatar();
 
-                SoundManager.PlaySound("BallRelease", StartPostion);
+                SoundManager.PlaySound("BallRelease", StartPosition);
                 physicsDispatcher.Dispatch(() =>
                 {
-                    otherRagdoll.SetPosition(StartPostion);
+                    otherRagdoll.SetPosition(StartPosition);
                     otherRagdoll.Activate();
                 });
                 mainThreadDispatcher.Dispatch(()=>
@@ -1693,9 +1693,9 @@ namespace Pinball
                         {
                             ragdoll.SetRandomAvatar();
                         }
-                        SoundManager.PlaySound("BallRelease", StartPostion);
+                        SoundManager.PlaySound("BallRelease", StartPosition);
                         ragdoll.ClearActivity();
-                        Vector2 releasePosition = StartPostion;
+                        Vector2 releasePosition = StartPosition;
                         // The release point is kept at least 3 units above the plunger so the ball
                         // rests on it rather than inside it.
                         if (releasePosition.Y < plunger.Position.Y + 3)
@@ -1720,9 +1720,9 @@ namespace Pinball
                             this.lastRelease = CurrentGameTime.TotalGameTime;
                             physicsDispatcher.Dispatch(()=>
                             {
-                                SoundManager.PlaySound("BallRelease", StartPostion);
+                                SoundManager.PlaySound("BallRelease", StartPosition);
                                 ragdoll.ClearActivity();
-                                Vector2 releasePosition = StartPostion;
+                                Vector2 releasePosition = StartPosition;
                                 if (releasePosition.Y < plunger.Position.Y + 3)
                                 {
                                     releasePosition.Y = plunger.Position.Y + 3;
@@ -2089,7 +2089,7 @@ namespace Pinball
         private void SetAttractMode()
         {
             SimpleCamera.Lerp = 0.003f;
-            SimpleCamera.DesiredCameraPostion = new Vector3(LookatX, -15, 100);
+            SimpleCamera.DesiredCameraPosition = new Vector3(LookatX, -15, 100);
             SimpleCamera.DesiredCameraFocus = new Vector3(LookatX, 150, 20);
             gameState = EGameState.Attract;
             jumbotron.SetJumbotronMode(EJumbotronMode.MainMenu);
@@ -2097,7 +2097,7 @@ namespace Pinball
 
         public void ResetJumbotronCamera()
         {
-            SimpleCamera.DesiredCameraPostion = new Vector3(LookatX, -15, 100);
+            SimpleCamera.DesiredCameraPosition = new Vector3(LookatX, -15, 100);
             SimpleCamera.DesiredCameraFocus = new Vector3(LookatX, 150, 20);
         }
 
@@ -2106,7 +2106,7 @@ namespace Pinball
         private void SetPauseMode()
         {
             SimpleCamera.Lerp = 0.05f;
-            SimpleCamera.DesiredCameraPostion = new Vector3(LookatX, -55, 100);
+            SimpleCamera.DesiredCameraPosition = new Vector3(LookatX, -55, 100);
             SimpleCamera.DesiredCameraFocus = new Vector3(LookatX, 150, 20);
             Pause();
             gameState = EGameState.Paused;
@@ -2132,7 +2132,7 @@ namespace Pinball
                 instructionText.RenderMainText();
             }
             SimpleCamera.Lerp = .1f;
-            SimpleCamera.DesiredCameraPostion = new Vector3(instructionText.Position, 24);
+            SimpleCamera.DesiredCameraPosition = new Vector3(instructionText.Position, 24);
             SimpleCamera.DesiredCameraFocus = new Vector3(instructionText.Position, 0);
         }
 
@@ -2144,7 +2144,7 @@ namespace Pinball
         private void ReleaseBall(bool autoKick)
         {
             EnableKickBack();
-            SoundManager.PlaySound("BallRelease", StartPostion);
+            SoundManager.PlaySound("BallRelease", StartPosition);
             mainThreadDispatcher.Dispatch(()=>
                 {
                     player.Body.AddDrawablesToScene(scene);

@@ -43,7 +43,7 @@ namespace Pinball
         public PinballPlayer(PlayerIndex playerIndex)
             : base(playerIndex)
         {
-            body = new Ragdoll(PinballGame.StartPostion, true);
+            body = new Ragdoll(PinballGame.StartPosition, true);
         }
 
         /// <summary>

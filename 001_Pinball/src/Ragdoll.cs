@@ -698,7 +698,7 @@ namespace Pinball
             CancelModification();
             ResetAvatar();
             ClearActivity();
-            SetPosition(PinballGame.StartPostion);
+            SetPosition(PinballGame.StartPosition);
             Activate();
             // A reset figure is hidden again whenever it is drained.
             showDrained = false;

@@ -41,13 +41,13 @@ namespace XNAGameEngine
         public Vector3 CameraPosition
         {
             get { return cameraPosition; }
-            set { desiredCameraPostion = cameraPosition = value;}
+            set { desiredCameraPosition = cameraPosition = value;}
         }
-        private Vector3 desiredCameraPostion = Vector3.Zero;
-        public Vector3 DesiredCameraPostion
+        private Vector3 desiredCameraPosition = Vector3.Zero;
+        public Vector3 DesiredCameraPosition
         {
-            get { return desiredCameraPostion; }
-            set { desiredCameraPostion = value; }
+            get { return desiredCameraPosition; }
+            set { desiredCameraPosition = value; }
         }
 
         private float lerp = .02f;
@@ -70,7 +70,7 @@ namespace XNAGameEngine
         {
             // Each frame closes 2% of the gap, which depends on frame rate rather than on elapsed
             // time.
-            Vector3.Lerp(ref cameraPosition, ref desiredCameraPostion, lerp, out cameraPosition);
+            Vector3.Lerp(ref cameraPosition, ref desiredCameraPosition, lerp, out cameraPosition);
             Vector3.Lerp(ref cameraFocus, ref desiredCameraFocus, lerp, out cameraFocus);
 
             if (shakeMS > 0)
