@@ -121,7 +121,7 @@ namespace Pinball
 
         BallCapture topBallCapture;
         bool topCaptureLit = false;
-        ETopCaptureScoreType topcaptureScoreType = ETopCaptureScoreType.Points;
+        ETopCaptureScoreType topCaptureScoreType = ETopCaptureScoreType.Points;
         SignPost topCaptureSign;
 
         BallCapture changeAvatarCapture;
@@ -191,7 +191,7 @@ namespace Pinball
         Ragdoll otherRagdoll;
         BonusNumberDisplay shootAgainLight;
         bool shootAgainLit = false;
-        bool shootAgainTimeingOut = false;
+        bool shootAgainTimingOut = false;
 
         EGameState gameState = EGameState.Loading;
         EGameType gameType = EGameType.AvatarClassic;
@@ -613,7 +613,7 @@ namespace Pinball
                                 jumbotron.ExplodeText("Extra Ball!");
                                 break;
                             case ERightCaptureScoreType.LightJackpot:
-                                topcaptureScoreType = ETopCaptureScoreType.Jackpot;
+                                topCaptureScoreType = ETopCaptureScoreType.Jackpot;
                                 LightTopCapture();
                                 jumbotron.ExplodeText("Shoot Jackpot!");
                                 break;
@@ -681,9 +681,9 @@ namespace Pinball
                     AddScore(PinballScore.BallCaptured);
 
                     // A lit jackpot is not downgraded to points.
-                    if (!topCaptureLit || topcaptureScoreType == ETopCaptureScoreType.Points)
+                    if (!topCaptureLit || topCaptureScoreType == ETopCaptureScoreType.Points)
                     {
-                        topcaptureScoreType = ETopCaptureScoreType.Points;
+                        topCaptureScoreType = ETopCaptureScoreType.Points;
                         LightTopCapture();
                         jumbotron.ExplodeText("Shoot Top Dock!", .5f);
 
@@ -705,7 +705,7 @@ namespace Pinball
                 {
                     if (topCaptureLit)
                     {
-                        switch (topcaptureScoreType)
+                        switch (topCaptureScoreType)
                         {
                             case ETopCaptureScoreType.Points:
                                 AddScore(10000);
@@ -1256,7 +1256,7 @@ namespace Pinball
                 // The shoot-again grace ends, with a 2-second pulse, once the ball is on the
                 // playfield and low enough that it has clearly left the plunger lane. Mania keeps
                 // it lit.
-                if (shootAgainLit && gameType != EGameType.MultiBallMania && !shootAgainTimeingOut && trackedPosition.X < TableGutterStartX && trackedPosition.Y < 40)
+                if (shootAgainLit && gameType != EGameType.MultiBallMania && !shootAgainTimingOut && trackedPosition.X < TableGutterStartX && trackedPosition.Y < 40)
                 {
                     DisableShootAgain(false);
                 }
@@ -1479,7 +1479,7 @@ namespace Pinball
             shootAgainLight.Light.Trigger();
             shootAgainLight.Light.Pulsing = false;
             shootAgainLit = true;
-            shootAgainTimeingOut = false;
+            shootAgainTimingOut = false;
         }
 
         /// <summary>
@@ -1496,7 +1496,7 @@ namespace Pinball
             }
             else
             {
-                shootAgainTimeingOut = true;
+                shootAgainTimingOut = true;
                 shootAgainLight.Light.Pulsing = true;
                 shootAgainLight.Light.DeTrigger();
                 triggerManager.AddEventTrigger(new EventTrigger(2000, () =>
@@ -1593,7 +1593,7 @@ namespace Pinball
             topBallCapture.TossMode = true;
             topCaptureArrow.Pulsing = true;
             topCaptureArrow.Trigger();
-            switch (topcaptureScoreType)
+            switch (topCaptureScoreType)
             {
                 case ETopCaptureScoreType.Points:
                     mainThreadDispatcher.Dispatch(() =>
@@ -1989,7 +1989,7 @@ namespace Pinball
             multiplier = 0;
             bonusDisplay.UpdateBonus(bonus);
             bonusDisplay.UpdateMultiplier(multiplier);
-            topcaptureScoreType = ETopCaptureScoreType.Points;
+            topCaptureScoreType = ETopCaptureScoreType.Points;
         }
 
         /// <summary>
