@@ -192,8 +192,8 @@ namespace XNAGameEngine
             {
                 Matrix cameraRotation = Matrix.CreateRotationX(updownRot) * Matrix.CreateRotationZ(leftrightRot);
                 Vector3 cameraOriginalForward = new Vector3(0, 1, 0);
-                Vector3 cameraRotatedFoward = Vector3.Transform(cameraOriginalForward, cameraRotation);
-                return cameraRotatedFoward;
+                Vector3 cameraRotatedForward = Vector3.Transform(cameraOriginalForward, cameraRotation);
+                return cameraRotatedForward;
             }
         }
 
