@@ -41,7 +41,7 @@ namespace XNAGameEngine
             // The image takes the text height and keeps its aspect ratio. A 64x32 texture next to
             // 20-pixel text becomes 40x20.
             image.Height = textBlock.TextHeight;
-            image.Width = image.Height * ((float)texture.Width / (float)texture.Height);
+            image.Width = image.Height * ((float)texture.Width / texture.Height);
 
             Children.Add(stack);
         }

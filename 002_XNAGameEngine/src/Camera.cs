@@ -28,7 +28,7 @@ namespace XNAGameEngine
         {
             // The aspect ratio comes from the current viewport on every call, so it follows
             // resizes.
-            return Matrix.CreatePerspectiveFieldOfView(fieldOfView, (float)GameEngine.Engine.GraphicsDevice.Viewport.Width / (float)GameEngine.Engine.GraphicsDevice.Viewport.Height, nearPlane, farPlane);
+            return Matrix.CreatePerspectiveFieldOfView(fieldOfView, (float)GameEngine.Engine.GraphicsDevice.Viewport.Width / GameEngine.Engine.GraphicsDevice.Viewport.Height, nearPlane, farPlane);
         }
 
         public float GetDistanceForWidth(float width)

@@ -49,19 +49,19 @@ namespace XNAGameEngine
 			for (int stack = 0; stack < (stacks + 1); stack++)
 			{
 				//determines radius of the ring
-				float r = (float)Math.Sin((float)stack * phiStep);
+				float r = (float)Math.Sin(stack * phiStep);
 				// Y is the height along the pole axis, so the rings are stacked on Y.
-				float y = (float)Math.Cos((float)stack * phiStep);
+				float y = (float)Math.Cos(stack * phiStep);
 
 				for (int slice = 0; slice < (slices + 1); slice++)
 				{
-					float x = r * (float)Math.Sin((float)slice * thetaStep);
-					float z = r * (float)Math.Cos((float)slice * thetaStep);
+					float x = r * (float)Math.Sin(slice * thetaStep);
+					float z = r * (float)Math.Cos(slice * thetaStep);
 					vertices[j].Position = new Vector3(x * radius, y * radius, z * radius);
 					vertices[j].Normal =
 						Vector3.Normalize(new Vector3(x, y, z));
 					vertices[j].TextureCoordinate =
-						new Vector2((float)slice / (float)slices, (float)stack / (float)stacks);
+						new Vector2((float)slice / slices, (float)stack / stacks);
 					vertices[j].Color = color;
 					j++;
 
