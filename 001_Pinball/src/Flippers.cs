@@ -109,7 +109,7 @@ namespace Pinball
             get { return flipped; }
             set 
             {
-                if (value==true && flipped==false)
+                if (value && !flipped)
                     GameEngine.Engine.SoundManager.PlaySound("Flipper", this.Position);
                 flipped = value; 
             }

@@ -767,7 +767,7 @@ namespace Pinball
                     pauseMenu.Alpha = 0f;
                     // A forward entry always starts the pause menu on its first item. Coming back
                     // from Options, Controls or Score Overview keeps the item that was chosen.
-                    if (isGoBack == false)
+                    if (!isGoBack)
                     {
                         pauseMenu.SelectIndex(0);
                     }

@@ -290,7 +290,7 @@ namespace Pinball
             {
                 // Removal is deferred until after the loop, because removing during the foreach
                 // would throw.
-                if (interpolator.Update(msElapsed) == false)
+                if (!interpolator.Update(msElapsed))
                     toRemove.Add(interpolator);
             }
             RemoveToRemove();

@@ -154,7 +154,7 @@ namespace XNAGameEngine
 		/// </summary>
 		private void graphics_PreparingDeviceSettings(object sender, PreparingDeviceSettingsEventArgs e)
 		{
-			if (graphics.PreferMultiSampling == false)
+			if (!graphics.PreferMultiSampling)
 				return;
 
 			GraphicsAdapter graphicsAdapter = e.GraphicsDeviceInformation.Adapter;

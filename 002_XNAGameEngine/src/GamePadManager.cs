@@ -158,7 +158,7 @@ namespace XNAGameEngine
                             // Fresh presses are reported at once, whatever the repeat state.
                             pressedButtons.Add(button);
                         }
-                        else if (repeatDelay > 0 && (repeating == false || (!ButtonsAreTheSameForRepeatPurposes(button, repeatButton) && currentState.IsButtonUp(repeatButton)))) // Button was down on already start repeating it
+                        else if (repeatDelay > 0 && (!repeating || (!ButtonsAreTheSameForRepeatPurposes(button, repeatButton) && currentState.IsButtonUp(repeatButton)))) // Button was down on already start repeating it
                         {
                             // Reset for repeating (if repeats are enabled)
                             repeatButton = button;
