@@ -440,7 +440,7 @@ namespace XNAGameEngine
                 // cast gives the letter or digit directly. Adding 32 turns an upper-case letter
                 // into lower case ('A' 65 → 'a' 97).
                 char keyChar = (char) key;
-                if (keyChar >= (char) 65 && keyChar <= (char) 90)
+                if (keyChar >= 'A' && keyChar <= 'Z')
                 {
                     if (caps) 
                         return keyChar;
@@ -449,7 +449,7 @@ namespace XNAGameEngine
 
                 // Digits reach this check only without caps, since shifted digits were already
                 // mapped to symbols above.
-                if (keyChar >= (char) 48 && keyChar <= (char) 57)
+                if (keyChar >= '0' && keyChar <= '9')
                 {
                     return keyChar;
                 }
